@@ -1,0 +1,83 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using Orbitroid;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Orbitroid.Tests
+{
+    /// <summary>
+    /// Builds the game as Program does, runs it a frame at a time and types into it.
+    /// </summary>
+    public class GameDriver : IDisposable
+    {
+        public readonly GameStateManagementGame Game;
+        public readonly string Storage;
+
+        public GameDriver()
+        {
+            Storage = Path.Combine(Path.GetTempPath(), "orbitroid-tests-" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("ORBITROID_STORAGE", Storage);
+            GraphicsDevice.PrintFrames = false;
+            InputQueue.Clear();
+            Guide.SimulateTrialMode = true;
+            Gamer.SignedInGamers.SetSignedIn(Microsoft.Xna.Framework.PlayerIndex.One, true);
+            Game = new GameStateManagementGame();
+            Game.IsFixedTimeStep = true;
+        }
+
+        public IList<string> Screen { get { return Game.GraphicsDevice.LastFrame; } }
+
+        public ScreenManager ScreenManager { get { return Game.Components.OfType<ScreenManager>().Single(); } }
+
+        public void Frames(int count)
+        {
+            for (int i = 0; i < count && !Game.IsExiting; i++)
+                Game.RunOneFrame();
+        }
+
+        /// <summary>Types a line, runs until it is consumed, then lets the screens settle.</summary>
+        public void Type(string line, int settle = 40)
+        {
+            InputQueue.Enqueue(line);
+            while (InputQueue.Pending && !Game.IsExiting)
+                Game.RunOneFrame();
+            Frames(settle);
+        }
+
+        /// <summary>Runs until the screen shows the text, or fails after the given frames.</summary>
+        public void Until(string text, int frames = 600)
+        {
+            for (int i = 0; i < frames; i++)
+            {
+                if (Shows(text))
+                    return;
+                Game.RunOneFrame();
+            }
+            Assert.Fail("the screen never showed " + text + ": " + string.Join(" | ", Screen));
+        }
+
+        public bool Shows(string text)
+        {
+            return Screen.Any(l => l.StartsWith(text));
+        }
+
+        public string Line(string text)
+        {
+            return Screen.FirstOrDefault(l => l.StartsWith(text));
+        }
+
+        public void Dispose()
+        {
+            Game.Dispose();
+            if (Directory.Exists(Storage))
+                Directory.Delete(Storage, true);
+        }
+    }
+}
