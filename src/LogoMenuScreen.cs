@@ -1,12 +1,14 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace Orbitroid
 {
     /// <summary>
     /// The first screen: the logo, waiting for a press. The pad or keyboard that
-    /// presses becomes the player of the whole game, then the main menu comes.
+    /// presses becomes the player of the whole game. Out of trial mode the storage
+    /// device is chosen and the saved top score and level are read; then the main menu comes.
     /// </summary>
     class LogoMenuScreen : MenuScreen
     {
@@ -52,6 +54,17 @@ namespace Orbitroid
         void PressStartSelected(object sender, PlayerIndexEventArgs e)
         {
             ScreenManager.playerIndex = e.PlayerIndex;
+
+            if (!Guide.IsTrialMode)
+            {
+                ScreenManager.storageDevice = Guide.EndShowStorageDeviceSelector(Guide.BeginShowStorageDeviceSelector(null, null));
+
+                SaveGame.Init();
+                SaveGame.Load(ScreenManager.storageDevice);
+                SaveGameData data = SaveGame.GetDataLoaded();
+                ScreenManager.topScore = data.TopScore;
+                ScreenManager.topLevel = data.TopLevel;
+            }
 
             LoadingScreen.Load(ScreenManager, false, e.PlayerIndex, new MainMenuScreen());
         }

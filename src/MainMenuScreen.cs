@@ -1,9 +1,10 @@
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
 
 namespace Orbitroid
 {
     /// <summary>
-    /// The main menu: the game mode, the level to start from and exit.
+    /// The main menu: the game mode, the level to start from, help and exit.
     /// The mode is kept across instances: gameplay reads it from menuEntries[1]
     /// of a new main menu.
     /// </summary>
@@ -26,14 +27,17 @@ namespace Orbitroid
         {
             modeMenuEntry = new MenuEntry(gameModes[gameMode]);
             levelMenuEntry = new MenuEntry("");
+            MenuEntry helpMenuEntry = new MenuEntry("HELP");
             MenuEntry exitMenuEntry = new MenuEntry("EXIT");
 
             modeMenuEntry.Selected += ModeMenuEntrySelected;
             levelMenuEntry.Selected += LevelMenuEntrySelected;
+            helpMenuEntry.Selected += HelpMenuEntrySelected;
             exitMenuEntry.Selected += OnCancel;
 
             MenuEntries.Add(modeMenuEntry);
             MenuEntries.Add(levelMenuEntry);
+            MenuEntries.Add(helpMenuEntry);
             MenuEntries.Add(exitMenuEntry);
         }
 
@@ -74,12 +78,20 @@ namespace Orbitroid
             SetLevelMenuEntryText();
         }
 
+        void HelpMenuEntrySelected(object sender, PlayerIndexEventArgs e)
+        {
+            LoadingScreen.Load(ScreenManager, false, e.PlayerIndex, new HelpControlsMenuScreen());
+        }
+
         /// <summary>
-        /// Exits the game.
+        /// Exits the game; in trial mode the purchase screen comes first.
         /// </summary>
         protected override void OnCancel(PlayerIndex playerIndex)
         {
-            ScreenManager.Game.Exit();
+            if (Guide.IsTrialMode)
+                ScreenManager.AddScreen(new PurchaseMenuScreen(), playerIndex);
+            else
+                ScreenManager.Game.Exit();
         }
 
         #endregion

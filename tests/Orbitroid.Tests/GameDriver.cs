@@ -19,10 +19,13 @@ namespace Orbitroid.Tests
     {
         public readonly GameStateManagementGame Game;
         public readonly string Storage;
+        readonly bool ownsStorage;
 
-        public GameDriver()
+        /// <summary>A new game; its saves go to a new folder, or to the one given (kept on Dispose).</summary>
+        public GameDriver(string storage = null)
         {
-            Storage = Path.Combine(Path.GetTempPath(), "orbitroid-tests-" + Guid.NewGuid().ToString("N"));
+            ownsStorage = storage == null;
+            Storage = storage ?? Path.Combine(Path.GetTempPath(), "orbitroid-tests-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("ORBITROID_STORAGE", Storage);
             GraphicsDevice.PrintFrames = false;
             InputQueue.Clear();
@@ -30,6 +33,14 @@ namespace Orbitroid.Tests
             Gamer.SignedInGamers.SetSignedIn(Microsoft.Xna.Framework.PlayerIndex.One, true);
             Game = new GameStateManagementGame();
             Game.IsFixedTimeStep = true;
+        }
+
+        /// <summary>From the logo screen to the main menu.</summary>
+        public void ToMainMenu()
+        {
+            Frames(2);
+            Type("Keys.Enter");
+            Until("EXIT");
         }
 
         public IList<string> Screen { get { return Game.GraphicsDevice.LastFrame; } }
@@ -76,7 +87,7 @@ namespace Orbitroid.Tests
         public void Dispose()
         {
             Game.Dispose();
-            if (Directory.Exists(Storage))
+            if (ownsStorage && Directory.Exists(Storage))
                 Directory.Delete(Storage, true);
         }
     }

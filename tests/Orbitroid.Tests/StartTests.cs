@@ -26,6 +26,7 @@ namespace Orbitroid.Tests
                 Assert.EndsWith("MODE #FFFF00", game.Screen[0]);
                 Assert.Equal(game.Screen[0].Replace(" #FFFF00", ""), new MainMenuScreen().menuEntries[0].Text);
 
+                Microsoft.Xna.Framework.GamerServices.Guide.SimulateTrialMode = false;
                 game.Type("Keys.Up");
                 game.Type("Keys.Enter");
                 Assert.True(game.Game.IsExiting);
