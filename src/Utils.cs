@@ -9,6 +9,16 @@ namespace Orbitroid
     static class Utils
     {
         /// <summary>
+        /// How a game object is drawn: with BasicEffect, with the normal map, or additive.
+        /// </summary>
+        public enum eDrawMethod
+        {
+            BasicEffect,
+            NormalMap,
+            Additive
+        }
+
+        /// <summary>
         /// The rectangle centred in the viewport that covers the given percent of its width and height.
         /// </summary>
         public static Rectangle GetSafeArea(GraphicsDevice graphicsDevice, int percent)

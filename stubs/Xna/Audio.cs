@@ -205,6 +205,18 @@ namespace Microsoft.Xna.Framework.Audio
             IsStopped = true;
         }
 
+        /// <summary>Positions the cue in 3D; as in XACT, only before it plays or while it plays.</summary>
+        public void Apply3D(AudioListener listener, AudioEmitter emitter)
+        {
+            if (listener == null || emitter == null)
+                throw new ArgumentNullException(listener == null ? "listener" : "emitter");
+            Listener = listener.Position;
+            Emitter = emitter.Position;
+        }
+
+        public Vector3 Listener { get; private set; }
+        public Vector3 Emitter { get; private set; }
+
         public void SetVariable(string name, float value) { variables[name] = value; }
 
         public float GetVariable(string name)
@@ -218,5 +230,71 @@ namespace Microsoft.Xna.Framework.Audio
             IsDisposed = true;
             IsPlaying = false;
         }
+    }
+
+    public class AudioListener
+    {
+        public AudioListener() { Forward = Vector3.Forward; Up = Vector3.Up; }
+        public Vector3 Position { get; set; }
+        public Vector3 Forward { get; set; }
+        public Vector3 Up { get; set; }
+        public Vector3 Velocity { get; set; }
+    }
+
+    public class AudioEmitter
+    {
+        public AudioEmitter() { Forward = Vector3.Forward; Up = Vector3.Up; DopplerScale = 1; }
+        public Vector3 Position { get; set; }
+        public Vector3 Forward { get; set; }
+        public Vector3 Up { get; set; }
+        public Vector3 Velocity { get; set; }
+        public float DopplerScale { get; set; }
+    }
+
+    public enum SoundState { Playing, Paused, Stopped }
+
+    /// <summary>A sound effect read from a .wav asset; it makes no sound.</summary>
+    public class SoundEffect : IDisposable
+    {
+        internal SoundEffect(string name) { Name = name; }
+
+        public string Name { get; private set; }
+        public bool IsDisposed { get; private set; }
+
+        public SoundEffectInstance CreateInstance() { return new SoundEffectInstance(this); }
+
+        public void Dispose() { IsDisposed = true; }
+    }
+
+    public class SoundEffectInstance : IDisposable
+    {
+        internal SoundEffectInstance(SoundEffect effect)
+        {
+            SoundEffect = effect;
+            State = SoundState.Stopped;
+            Volume = 1;
+        }
+
+        internal SoundEffect SoundEffect { get; private set; }
+        public SoundState State { get; private set; }
+        public float Volume { get; set; }
+        public float Pitch { get; set; }
+        public float Pan { get; set; }
+        public bool IsLooped { get; set; }
+        public bool IsDisposed { get; private set; }
+
+        public void Play() { State = SoundState.Playing; }
+        public void Pause() { if (State == SoundState.Playing) State = SoundState.Paused; }
+        public void Resume() { if (State == SoundState.Paused) State = SoundState.Playing; }
+        public void Stop() { State = SoundState.Stopped; }
+        public void Stop(bool immediate) { State = SoundState.Stopped; }
+
+        public void Apply3D(AudioListener listener, AudioEmitter emitter)
+        {
+            if (listener == null || emitter == null)
+                throw new ArgumentNullException(listener == null ? "listener" : "emitter");
+        }
+
+        public void Dispose() { IsDisposed = true; State = SoundState.Stopped; }
     }
 }

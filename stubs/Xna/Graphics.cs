@@ -117,6 +117,16 @@ namespace Microsoft.Xna.Framework.Graphics
 
         public float AspectRatio { get { return Height == 0 ? 0 : (float)Width / Height; } }
 
+        /// <summary>Projects a point from object space into screen space (X, Y in pixels, Z the depth).</summary>
+        public Vector3 Project(Vector3 source, Matrix projection, Matrix view, Matrix world)
+        {
+            Matrix m = world * view * projection;
+            Vector3 v = Vector3.Transform(source, m);
+            float w = source.X * m.M14 + source.Y * m.M24 + source.Z * m.M34 + m.M44;
+            v /= w;
+            return new Vector3((v.X + 1) * 0.5f * Width + X, (-v.Y + 1) * 0.5f * Height + Y, v.Z * (MaxDepth - MinDepth) + MinDepth);
+        }
+
         /// <summary>On Windows the whole viewport is title safe.</summary>
         public Rectangle TitleSafeArea { get { return new Rectangle(X, Y, Width, Height); } }
     }
@@ -130,11 +140,36 @@ namespace Microsoft.Xna.Framework.Graphics
         public GraphicsDevice(int width, int height)
         {
             Viewport = new Viewport { Width = width, Height = height, MaxDepth = 1 };
+            RenderState = new RenderState { DepthBufferEnable = true, DepthBufferWriteEnable = true, CullMode = CullMode.CullCounterClockwiseFace,
+                SourceBlend = Blend.One, DestinationBlend = Blend.Zero };
+            Vertices = new[] { new VertexStream() };
             LastFrame = new List<string>();
         }
 
         public Viewport Viewport { get; set; }
         public bool IsDisposed { get; private set; }
+        public RenderState RenderState { get; private set; }
+        public VertexDeclaration VertexDeclaration { get; set; }
+        public VertexStream[] Vertices { get; private set; }
+
+        /// <summary>Checks the arguments against the vertex declaration and the data, and draws nothing.</summary>
+        public void DrawUserPrimitives<T>(PrimitiveType primitiveType, T[] vertexData, int vertexOffset, int primitiveCount) where T : struct
+        {
+            if (VertexDeclaration == null)
+                throw new InvalidOperationException("A vertex declaration must be set before drawing.");
+            int perPrimitive = primitiveType == PrimitiveType.LineList ? 2 : primitiveType == PrimitiveType.TriangleList ? 3 : 1;
+            if (vertexOffset < 0 || primitiveCount <= 0 || vertexOffset + primitiveCount * perPrimitive > vertexData.Length)
+                throw new ArgumentOutOfRangeException("primitiveCount");
+        }
+
+        /// <summary>Checks the arguments against the vertices set and draws nothing.</summary>
+        public void DrawPrimitives(PrimitiveType primitiveType, int startVertex, int primitiveCount)
+        {
+            if (VertexDeclaration == null || Vertices[0].VertexBuffer == null)
+                throw new InvalidOperationException("A vertex declaration and a vertex stream must be set before drawing.");
+            if (startVertex < 0 || primitiveCount <= 0)
+                throw new ArgumentOutOfRangeException("primitiveCount");
+        }
 
         /// <summary>The text and textures of the last frame presented, in drawing order.</summary>
         public IList<string> LastFrame { get; private set; }

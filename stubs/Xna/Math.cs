@@ -132,6 +132,33 @@ namespace Microsoft.Xna.Framework
             return new Vector3(a.Y * b.Z - a.Z * b.Y, a.Z * b.X - a.X * b.Z, a.X * b.Y - a.Y * b.X);
         }
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { return a + (b - a) * t; }
+        public static Vector3 Subtract(Vector3 a, Vector3 b) { return a - b; }
+        public static void Subtract(ref Vector3 a, ref Vector3 b, out Vector3 result) { result = a - b; }
+        public static void Cross(ref Vector3 a, ref Vector3 b, out Vector3 result) { result = Cross(a, b); }
+        public static void Dot(ref Vector3 a, ref Vector3 b, out float result) { result = Dot(a, b); }
+        public static void Normalize(ref Vector3 v, out Vector3 result) { result = Normalize(v); }
+
+        public static Vector3 Transform(Vector3 v, Matrix m)
+        {
+            return new Vector3(v.X * m.M11 + v.Y * m.M21 + v.Z * m.M31 + m.M41,
+                               v.X * m.M12 + v.Y * m.M22 + v.Z * m.M32 + m.M42,
+                               v.X * m.M13 + v.Y * m.M23 + v.Z * m.M33 + m.M43);
+        }
+
+        public static void Transform(ref Vector3 v, ref Matrix m, out Vector3 result) { result = Transform(v, m); }
+
+        public static Vector3 TransformNormal(Vector3 v, Matrix m)
+        {
+            return new Vector3(v.X * m.M11 + v.Y * m.M21 + v.Z * m.M31,
+                               v.X * m.M12 + v.Y * m.M22 + v.Z * m.M32,
+                               v.X * m.M13 + v.Y * m.M23 + v.Z * m.M33);
+        }
+
+        public static Vector3 Transform(Vector3 v, Quaternion q)
+        {
+            return Transform(v, Matrix.CreateFromQuaternion(q));
+        }
+
         public static Vector3 Min(Vector3 a, Vector3 b) { return new Vector3(Math.Min(a.X, b.X), Math.Min(a.Y, b.Y), Math.Min(a.Z, b.Z)); }
         public static Vector3 Max(Vector3 a, Vector3 b) { return new Vector3(Math.Max(a.X, b.X), Math.Max(a.Y, b.Y), Math.Max(a.Z, b.Z)); }
 

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Media;
 
 namespace Orbitroid
 {
@@ -48,7 +47,7 @@ namespace Orbitroid
 
         }
 
-        public BaseModel(Game game, ContentManager contentManager, string assetName, BoundingSphereRenderer bs, BoundingBoxRenderer bc,Material fx)
+        public BaseModel(Game game, ContentManager contentManager, string assetName, BoundingSphereRenderer bs, BoundingBoxRenderer bc,Material fx = null)
         {
             IGraphicsDeviceService graphicsDeviceService = (IGraphicsDeviceService)game.Services.GetService(typeof(IGraphicsDeviceService)); ;
             _graphics_device = graphicsDeviceService.GraphicsDevice;

@@ -204,7 +204,7 @@ namespace Orbitroid
                         }
                         else if (fireType == eFireEnemyType.Radial)
                         {
-                            if (GetShotsNotActive() < radial.numPoints)
+                            if (radialShotsCounter == 0 && GetShotsNotActive() < radial.numPoints)
                                 continue;
 
                             if (radialShotsCounter == 0)//init 
