@@ -5,7 +5,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Audio;
-using Utils;
+using static Orbitroid.Utils;
 
 namespace Orbitroid {
     class FallObject {
@@ -101,7 +101,7 @@ namespace Orbitroid {
              0.0f, // shot 'rotation_velocity_inside_factor' param value ( if '1' rotation in)
              0.0f, // shot 'rotation_velocity_outside_factor' param value ( if '1' rotation out)
              0.008f, // shot 'alpha_velocity' param value (appearance/disappearance)
-             eFireEnemyDirectionType.Rectilineal);
+             1);
             fallMineFireActive = false;
             planetoide          = listobjectObstacles[0];
             planetoideMantle    = listobjectObstacles.Find(o => o.GetAssetName() == "Planetoide_mantle");

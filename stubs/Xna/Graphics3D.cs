@@ -360,6 +360,22 @@ namespace Microsoft.Xna.Framework.Graphics
         public Matrix Transform { get; set; }
     }
 
+    public sealed class ModelBoneCollection : ReadOnlyCollection<ModelBone>
+    {
+        internal ModelBoneCollection(IList<ModelBone> bones) : base(bones) { }
+
+        public ModelBone this[string name]
+        {
+            get
+            {
+                ModelBone bone = this.FirstOrDefault(b => b.Name == name);
+                if (bone == null)
+                    throw new KeyNotFoundException("No bone named " + name);
+                return bone;
+            }
+        }
+    }
+
     public sealed class ModelMeshPart
     {
         internal ModelMesh mesh;
@@ -419,7 +435,7 @@ namespace Microsoft.Xna.Framework.Graphics
         internal Model() { }
 
         public ReadOnlyCollection<ModelMesh> Meshes { get; private set; }
-        public ReadOnlyCollection<ModelBone> Bones { get; private set; }
+        public ModelBoneCollection Bones { get; private set; }
         public ModelBone Root { get { return Bones[0]; } }
         public object Tag { get; set; }
 
@@ -521,7 +537,7 @@ namespace Microsoft.Xna.Framework.Graphics
                 meshes.Add(mesh);
             }
             model.Meshes = new ReadOnlyCollection<ModelMesh>(meshes);
-            model.Bones = new ReadOnlyCollection<ModelBone>(bones);
+            model.Bones = new ModelBoneCollection(bones);
             return model;
         }
 

@@ -8,8 +8,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
-using DSAGE_Engine;
-using DSAGE_Engine.ElveMex;
 
 #endregion
 
@@ -323,7 +321,7 @@ namespace Orbitroid
                             paramNM.specularPower = specularPower;
                             paramNM.ambientLightColor = ambientLightColor;
                             paramNM.outAlpha = ufoData[i].baseModel.Meshes[0].Alpha;
-                            DSAGE_Engine.ElveMex.NormalMap.Draw(ufoData[i].baseModel, paramNM, out world, graphicsDevice, bsr);
+                            NormalMap.Draw(ufoData[i].baseModel, paramNM, out world, graphicsDevice, bsr);
                             break;
 
                         case Utils.eDrawMethod.Additive:

@@ -1,0 +1,42 @@
+using System;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+
+namespace Orbitroid
+{
+    /// <summary>
+    /// A mine of a UFO flock: the mine, its blast and its warning ring.
+    /// </summary>
+    public struct MineData
+    {
+        public BaseModel mine;
+        public BaseModel explosion;
+        public BaseModel warning;
+        public Cue cueWarning;
+    }
+
+    /// <summary>
+    /// What falls on the planet: a rock (FallShot and Zolla are the same) or a mine.
+    /// </summary>
+    public enum eFallObjectType
+    {
+        Zolla,
+        FallShot = Zolla,
+        FallMine
+    }
+
+    /// <summary>
+    /// The phases of a level. The first, the shield, has several names.
+    /// </summary>
+    public enum eLevelPhase
+    {
+        Skud,
+        Mission = Skud,
+        Phase1 = Skud,
+        GameLevelAppear = Skud,
+        Attack,
+        Core,
+        Boss,
+        GameOver
+    }
+}
