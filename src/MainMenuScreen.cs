@@ -4,7 +4,7 @@ using Microsoft.Xna.Framework.GamerServices;
 namespace Orbitroid
 {
     /// <summary>
-    /// The main menu: the game mode, the level to start from, help and exit.
+    /// The main menu: play, the game mode, the level to start from, help and exit.
     /// The mode is kept across instances: gameplay reads it from menuEntries[1]
     /// of a new main menu.
     /// </summary>
@@ -25,16 +25,19 @@ namespace Orbitroid
         public MainMenuScreen()
             : base("ORBITROID")
         {
+            MenuEntry playMenuEntry = new MenuEntry("PLAY GAME");
             modeMenuEntry = new MenuEntry(gameModes[gameMode]);
             levelMenuEntry = new MenuEntry("");
             MenuEntry helpMenuEntry = new MenuEntry("HELP");
             MenuEntry exitMenuEntry = new MenuEntry("EXIT");
 
+            playMenuEntry.Selected += PlayMenuEntrySelected;
             modeMenuEntry.Selected += ModeMenuEntrySelected;
             levelMenuEntry.Selected += LevelMenuEntrySelected;
             helpMenuEntry.Selected += HelpMenuEntrySelected;
             exitMenuEntry.Selected += OnCancel;
 
+            MenuEntries.Add(playMenuEntry);
             MenuEntries.Add(modeMenuEntry);
             MenuEntries.Add(levelMenuEntry);
             MenuEntries.Add(helpMenuEntry);
@@ -57,6 +60,11 @@ namespace Orbitroid
         #endregion
 
         #region Handle Input
+
+        void PlayMenuEntrySelected(object sender, PlayerIndexEventArgs e)
+        {
+            LoadingScreen.Load(ScreenManager, true, e.PlayerIndex, new GameplayScreen());
+        }
 
         void ModeMenuEntrySelected(object sender, PlayerIndexEventArgs e)
         {

@@ -34,6 +34,7 @@ namespace Orbitroid
             }
 
             currGamePadState = GamePad.GetState((PlayerIndex)iPlayer);
+            currKeyboardState = Keyboard.GetState();
 
             if(GameState == eGameState.Continue)
             {
@@ -417,6 +418,7 @@ namespace Orbitroid
                 Camera.OrbitDistance = Camera.OrbitDistance - 8.0f;
             }
             prevGamePadState = currGamePadState;
+            prevKeyboardState = currKeyboardState;
 
         }//end of HandleInput
 
@@ -688,7 +690,7 @@ namespace Orbitroid
                         audio.soundBank.PlayCue("Jetboy_Incoming");
                     }
 
-                    if(levelPhase == ePhase.OuterSpace)
+                    if(levelPhase == eLevelPhase.OuterSpace)
                     {
                         Player.OrbitRay = MathHelper.Lerp(Player.OrbitRay, 3200.0f, elapsedGameTimeMs / 500.0f);
                     }

@@ -148,9 +148,16 @@ namespace Orbitroid
         #region MonkaKiller
         private struct SatelliteData
         {
-            public BaseModel Satellite;
-            public BoundedCone satelliteCone;
-            public float hitVel;
+            public BaseModel baseModel;
+            public Bonus bonus;
+            public eSatelliteType type;
+            public int energy;
+            public TimeSpan timerExplosion;
+            public float orbit;
+            public Vector2 addVel;
+            public bool orbitReverseAxes;
+            public bool toggleSpin;
+            public bool orbitChangeable;
         }
 
         private const int maxSatellites = 12;
@@ -161,9 +168,15 @@ namespace Orbitroid
         #region Planetoide
         private struct PlanetoideData
         {
-            public BaseModel mantle;
-            public BaseModel core;
-            public BaseModel coreshield;
+            public Vector3 rot;
+            public Vector3 rotVel;
+            public Matrix world;
+            public Vector4 lightColor;
+            public Vector4 ambientLightColor;
+            public float shininess;
+            public float specularPower;
+            public int zolleToKill;
+            public int meshIndexTarget;
         };
 
         private SatelliteData[] satelliteData;
@@ -218,10 +231,13 @@ namespace Orbitroid
         private enum eComboState
         {
             off,
-            waiting,
-            ready,
-            timeout,
-            count
+            Load,
+            Colling = Load,
+            Ready,
+            TransformationIn,
+            Activated,
+            TransformationOut,
+            Unload
         }
         private eComboState comboState = eComboState.off;
 
@@ -242,13 +258,12 @@ namespace Orbitroid
 
         private struct structParticlesManager
         {
-            public ParticleSystem p1;
-            public ParticleSystem p2;
-            public Matrix m1;
-            public Matrix m2;
-            public TimeSpan timerRate;
-            public TimeSpan timerLifeSpan;
-            public bool active;
+            public ParticleSystem particleSystem;
+            public Vector3 position;
+            public Matrix matrixRotation;
+            public TimeSpan timerDuration;
+            public TimeSpan timerNext;
+            public bool Active;
         }
 
         private structParticlesManager[] ParticlesManager;
@@ -272,14 +287,11 @@ namespace Orbitroid
 
         enum eGameState
         {
-            init_level,
-            playing,
-            levelclear,
-            bossfight,
-            escape,
-            gameover,
-            victory,
-            count
+            StartIntro,
+            Play,
+            Pause,
+            Continue,
+            GameOver
         };
 
         private eGameState GameState;
@@ -287,6 +299,9 @@ namespace Orbitroid
 
         enum eGameMode
         {
+            ArcadeMode,
+            OneShotMode,
+            ForwardMode,
             as_level,
             as_boss,
             as_bonus,
@@ -332,12 +347,9 @@ namespace Orbitroid
 
         struct Mirino
         {
-            public BaseModel model;
-            public BaseModel alert;
-            public BaseModel ufo;
-            public float x;
-            public float y;
-
+            public BaseModel[] model;
+            public float[] rotation;
+            public Vector2[] center;
         };
 
         private Mirino mirino;
@@ -422,6 +434,8 @@ namespace Orbitroid
             Explosion_Zolla_03,
             Explosion_Zolla_04,
             Explosion_Zolla_05,
+            Explosion_Zolla_06,
+            Explosion_Zolla_07,
             Shield_Hit_01,
             Shield_Hit_02,
             Bonus_Recovery_Shield,
@@ -524,13 +538,32 @@ namespace Orbitroid
 
         private Vector2 originUITextTimer;
 
-        struct InterfaceFeedback
+        /// <summary>
+        /// A pulse of a HUD item: its scale starts at the value given and comes back to 1.
+        /// </summary>
+        class InterfaceFeedback
         {
-            public int number_stored;
-            public int number_displayed;
-            public string textNumber;
-            public bool numUpdate;
-            public bool numBlink;
+            public bool active;
+            public float scaleAdd = 1;
+
+            public void Start(float scale)
+            {
+                scaleAdd = scale;
+                active = true;
+            }
+
+            public void Update(GameTime gameTime)
+            {
+                if (!active)
+                    return;
+
+                scaleAdd = MathHelper.Lerp(scaleAdd, 1, Math.Min(1, (float)gameTime.ElapsedGameTime.TotalMilliseconds / 150f));
+                if (scaleAdd - 1 < 0.01f)
+                {
+                    scaleAdd = 1;
+                    active = false;
+                }
+            }
         };
 
         private InterfaceFeedback interfaceNotifyMultiplier = new InterfaceFeedback();

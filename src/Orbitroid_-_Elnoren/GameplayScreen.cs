@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Input;
-using GameState;
 
 namespace Orbitroid
 {
@@ -84,7 +83,7 @@ namespace Orbitroid
                     break;
 
                 case 4:
-                    cueSound = new Cue[(int)eSound.size];
+                    cueSound = new Cue[(int)Sounds.count];
                     cueSound[(int)eSound.MantleExplosion] = null;
                     cueSound[(int)eSound.LittleBoom] = null;
                     cueSound[(int)eSound.MenuClick] = null;
@@ -756,7 +755,7 @@ namespace Orbitroid
             }
             loadingContentStep++;
             
-            if (loadingContentStep >= 78)
+            if (loadingContentStep >= 79)
                 loadingContent = false;
         }
         #endregion

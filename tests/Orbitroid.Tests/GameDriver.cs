@@ -43,6 +43,26 @@ namespace Orbitroid.Tests
             Until("EXIT");
         }
 
+        /// <summary>From the logo screen to the first frames of the level, past its loading.</summary>
+        internal GameplayScreen Play()
+        {
+            ToMainMenu();
+            Type("Keys.Enter", 1);
+            Until("GET READY!", 2000);
+            return ScreenManager.GetScreens().OfType<GameplayScreen>().Single();
+        }
+
+        /// <summary>A private field of the gameplay screen.</summary>
+        public static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance).GetValue(owner);
+        }
+
+        public static void SetField(object owner, string name, object value)
+        {
+            owner.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance).SetValue(owner, value);
+        }
+
         public IList<string> Screen { get { return Game.GraphicsDevice.LastFrame; } }
 
         public ScreenManager ScreenManager { get { return Game.Components.OfType<ScreenManager>().Single(); } }

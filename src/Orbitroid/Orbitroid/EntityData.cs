@@ -37,6 +37,7 @@ namespace Orbitroid
         Attack,
         Core,
         Boss,
-        GameOver
+        GameOver,
+        OuterSpace
     }
 }
