@@ -128,8 +128,41 @@ namespace Orbitroid
             for (int i = 0; i < FallObject.Length; i++)
                 FallObject[i].active = false;
 
+            #region The end of the last level undone: the jumpgate, the lights, the mantle and core, the player coming in
+            endLevelState = 0;
+            Jumpgate.State = 0;
+            Jumpgate.Active = false;
+            Jumpgate.Visible = false;
+            Jumpgate.alpha = 0;
+            Jumpgate.Scale = 1;
+            Jumpgate._velocity_rotation = Vector3.Zero;
+            foreach (BaseModel light in new[] { JumpgateLight, CoreLight, BossLight, PlanetoideCore })
+            {
+                light.State = 0;
+                light.Active = false;
+                light.Visible = false;
+                light.alpha = 0;
+                light.Scale = 1;
+            }
+            PlanetoideCore.alpha = 1;
+            PlanetoideMantle.Active = true;
+            PlanetoideMantle.Visible = true;
+            PlanetoideMantle.alpha = 1;
+            PlanetoideMantle.Scale = 1;
+            Planetoide.Scale = 1;
+            mirino.model[0].alpha = 1;
+            mirino.model[1].alpha = 1;
+            Camera.OrbitDistance = cameraDistance_Near;
+
             JetboyBomb.Active = false;
             JetboyBomb.Visible = false;
+            Player.alpha = 1;
+            Player.OrbitRay = 3200;
+            Player.State = ePlayerState.Invulnerability;
+            Player.InvulnerabilityMilliseconds = PlayerInvulnerability_msec;
+            PlayerBlink = TimeSpan.FromMilliseconds(PlayerMsBlink);
+            PlayerIncomingSequenceActive = true;
+            #endregion
         }
 
         /// <summary>

@@ -82,6 +82,9 @@ namespace Orbitroid
         int fireCannons = 1;
         const float fireShotMaxDistance = 4000;
 
+        const int bombRechargesForBomb = 5;
+        const int maxBombs = 3;
+
         #endregion
 
         public Chacacter(Game game, ContentManager content, string[] models_name,
@@ -155,9 +158,21 @@ namespace Orbitroid
 
         #endregion
 
+        /// <summary>
+        /// The changes of the counters have been shown for a frame; bomb recharges make a giga bomb.
+        /// </summary>
         public void Update(GameTime gameTime)
         {
             base.Update();
+
+            changedScore = changedMultiplier = changedLives = changedBombs = changedPowerup = false;
+
+            if (BombRecharger >= bombRechargesForBomb && Bomb < maxBombs)
+            {
+                BombRecharger -= bombRechargesForBomb;
+                Bomb++;
+                changedBombs = true;
+            }
 
             if (InvulnerabilityMilliseconds > 0)
                 InvulnerabilityMilliseconds = Math.Max(0, InvulnerabilityMilliseconds - gameTime.ElapsedGameTime.TotalMilliseconds);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
@@ -31,6 +32,7 @@ namespace Orbitroid.Tests
             InputQueue.Clear();
             Guide.SimulateTrialMode = true;
             Gamer.SignedInGamers.SetSignedIn(Microsoft.Xna.Framework.PlayerIndex.One, true);
+            typeof(MainMenuScreen).GetField("gameMode", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0);
             Game = new GameStateManagementGame();
             Game.IsFixedTimeStep = true;
         }
@@ -50,6 +52,43 @@ namespace Orbitroid.Tests
             Type("Keys.Enter", 1);
             Until("GET READY!", 2000);
             return ScreenManager.GetScreens().OfType<GameplayScreen>().Single();
+        }
+
+        /// <summary>Turns the player on its orbit to face a point of the planetoid, as the thumbstick would.</summary>
+        public static void Aim(Chacacter player, Vector3 target)
+        {
+            Vector3 back = Vector3.Normalize(target);
+            Vector3 right = Vector3.Cross(Vector3.Up, back);
+            if (right.Length() < 0.01f)
+                right = Vector3.Cross(Vector3.Forward, back);
+            right.Normalize();
+            Vector3 up = Vector3.Cross(back, right);
+            SetField(player, "orbitRotation", new Matrix(right.X, right.Y, right.Z, 0, up.X, up.Y, up.Z, 0, back.X, back.Y, back.Z, 0, 0, 0, 0, 1));
+        }
+
+        /// <summary>Aims at the target and, once the player stands in front of it, holds the primary fire, until done.</summary>
+        public void FireUntil(Chacacter player, Func<Vector3?> target, Func<bool> done, int frames = 6000)
+        {
+            for (int i = 0; i < frames && !done(); i++)
+            {
+                Vector3? point = target();
+                if (point.HasValue)
+                    Aim(player, point.Value);
+                bool inFront = point.HasValue && Vector3.Distance(player.Position, Vector3.Normalize(point.Value) * player.OrbitRay) < 100;
+                if (!InputQueue.Pending && inFront)
+                    InputQueue.Enqueue("Keys.Q 10");
+                Game.RunOneFrame();
+            }
+            InputQueue.Clear();
+            Assert.True(done(), "not done after " + frames + " frames: " + string.Join(" | ", Screen));
+        }
+
+        /// <summary>Runs until the screen has shown the text, in any frame.</summary>
+        public void UntilShown(string text, int frames = 6000)
+        {
+            for (int i = 0; i < frames && !Shows(text); i++)
+                Game.RunOneFrame();
+            Assert.True(Shows(text), "the screen never showed " + text);
         }
 
         /// <summary>A private field of the gameplay screen.</summary>

@@ -1,0 +1,149 @@
+using System;
+using System.Linq;
+using Microsoft.Xna.Framework;
+using Xunit;
+
+namespace Orbitroid.Tests
+{
+    /// <summary>
+    /// The phases of a level, its end, the boss and the modes, played by aiming and firing.
+    /// </summary>
+    public class LevelFlowTests
+    {
+        static T F<T>(object o, string name) { return GameDriver.Field<T>(o, name); }
+
+        static Vector3? Cell(BaseModel skud, string name)
+        {
+            int i = skud.GetMeshIndex(name);
+            return skud.GetMeshActive(i) ? skud.GetBoundingSphere(i).Center : (Vector3?)null;
+        }
+
+        [Fact]
+        public void ShieldCellsFallInOrderThenTheLockedCells()
+        {
+            using (GameDriver game = new GameDriver())
+            {
+                GameplayScreen gameplay = game.Play();
+                Chacacter player = F<Chacacter>(gameplay, "Player");
+                BaseModel skud = F<BaseModel>(gameplay, "Skud");
+                game.Frames(200);
+
+                game.FireUntil(player, () => Cell(skud, "Cell_Seq_02"), () => !skud.GetMeshActive(skud.GetMeshIndex("Cell_Seq_02")));
+                Assert.Equal(0, F<int>(gameplay, "skudCellSequenceCounter"));
+                game.Frames(120);
+                Assert.True(skud.GetMeshActive(skud.GetMeshIndex("Cell_Seq_02")));
+
+                for (int n = 1; n <= 4; n++)
+                {
+                    string cell = "Cell_Seq_0" + n;
+                    game.FireUntil(player, () => Cell(skud, cell), () => !skud.GetMeshActive(skud.GetMeshIndex(cell)));
+                    Assert.Equal(n, F<int>(gameplay, "skudCellSequenceCounter"));
+                }
+                game.UntilShown("CELLS UNLOCKED");
+
+                for (int n = 1; n <= 4; n++)
+                {
+                    string cell = "Cell_Locked_0" + n;
+                    game.FireUntil(player, () => Cell(skud, cell), () => !skud.GetMeshActive(skud.GetMeshIndex(cell)));
+                }
+                game.UntilShown("SHIELD DESTROYED");
+                game.UntilShown("GO FOR RUSH ATTACK");
+                game.Frames(10);
+                Assert.Equal(eLevelPhase.Attack, gameplay.levelPhase);
+            }
+        }
+
+        static void SkipShield(GameDriver game, GameplayScreen gameplay)
+        {
+            game.Frames(200);
+            F<BaseModel>(gameplay, "Skud").Active = false;
+            gameplay.levelPhase = eLevelPhase.Attack;
+            gameplay.levelSubPhase = 0;
+        }
+
+        static Vector3? ZollaTarget(GameplayScreen gameplay)
+        {
+            object data = F<object>(gameplay, "planetoideData");
+            int target = (int)data.GetType().GetField("meshIndexTarget").GetValue(data);
+            return target < 0 ? (Vector3?)null : F<BaseModel>(gameplay, "Planetoide").GetBoundingSphere(target).Center;
+        }
+
+        [Fact]
+        public void ZolleFallInTargetOrderUntilTheMantleIsDestroyed()
+        {
+            using (GameDriver game = new GameDriver())
+            {
+                GameplayScreen gameplay = game.Play();
+                Chacacter player = F<Chacacter>(gameplay, "Player");
+                SkipShield(game, gameplay);
+
+                game.UntilShown("TARGET", 100);
+                BaseModel planet = F<BaseModel>(gameplay, "Planetoide");
+                Vector3 first = ZollaTarget(gameplay).Value;
+                game.FireUntil(player, () => ZollaTarget(gameplay), () => player.comboCounter == 1);
+                Assert.NotEqual(first, ZollaTarget(gameplay));
+                Assert.True(player.Score > 0);
+
+                game.FireUntil(player, () => ZollaTarget(gameplay), () => game.Shows("PLANETOIDE MANTLE DESTROYED"), 20000);
+                game.UntilShown("", 10);
+                for (int i = 0; i < 2000 && gameplay.levelPhase != eLevelPhase.Core; i++)
+                    game.Game.RunOneFrame();
+                Assert.Equal(eLevelPhase.Core, gameplay.levelPhase);
+            }
+        }
+
+        static void SkipToCore(GameDriver game, GameplayScreen gameplay)
+        {
+            SkipShield(game, gameplay);
+            gameplay.levelPhase = eLevelPhase.Core;
+            F<BaseModel>(gameplay, "PlanetoideCore").Active = true;
+            F<BaseModel>(gameplay, "PlanetoideCore").Visible = true;
+            F<BaseModel>(gameplay, "PlanetoideMantle").Visible = false;
+        }
+
+        [Fact]
+        public void CoreTakesHitsThenTheLevelEndsSavesAndTheNextStarts()
+        {
+            using (GameDriver game = new GameDriver())
+            {
+                GameplayScreen gameplay = game.Play();
+                Chacacter player = F<Chacacter>(gameplay, "Player");
+                SkipToCore(game, gameplay);
+                Assert.Equal(150f, F<float>(gameplay, "planetoideCoreEnergy"));
+
+                game.FireUntil(player, () => new Vector3(1, 2, 3), () => game.Shows("CORE DESTROYED!"));
+                game.UntilShown("LEVEL COMPLETED");
+                game.UntilShown("TRIAL MODE");
+                Assert.Contains("Auto save game disabled #FFFFFF", game.Screen);
+                game.UntilShown("LEVEL 02");
+                Assert.Equal(eLevelPhase.Skud, gameplay.levelPhase);
+                Assert.Equal(0, F<int>(gameplay, "endLevelState"));
+                Assert.True(F<BaseModel>(gameplay, "Skud").Active);
+                game.Frames(300);
+                Assert.Equal(ePlayerState.Play, player.State);
+                Assert.InRange(player.OrbitRay, 1899, 1901);
+            }
+        }
+
+        [Fact]
+        public void OneShotModeEndsAfterItsLevel()
+        {
+            using (GameDriver game = new GameDriver())
+            {
+                game.ToMainMenu();
+                game.Type("Keys.Down");
+                while (!game.Shows("ONE SHOT MODE"))
+                    game.Type("Keys.Enter");
+                game.Type("Keys.Up");
+                game.Type("Keys.Enter", 1);
+                game.UntilShown("GET READY!", 3000);
+
+                GameplayScreen gameplay = game.ScreenManager.GetScreens().OfType<GameplayScreen>().Single();
+                SkipToCore(game, gameplay);
+                GameDriver.SetField(gameplay, "planetoideCoreEnergy", 1f);
+                game.FireUntil(F<Chacacter>(gameplay, "Player"), () => new Vector3(1, 2, 3), () => game.Shows("GAME OVER"), 20000);
+                game.UntilShown("PLAY GAME", 3000);
+            }
+        }
+    }
+}
