@@ -126,6 +126,52 @@ namespace Orbitroid.Tests
         }
 
         [Fact]
+        public void LastLevelBossDiesByItsWeakPointsThenTheCreditsCome()
+        {
+            using (GameDriver game = new GameDriver())
+            {
+                game.ToMainMenu();
+                game.ScreenManager.topLevel = 8;
+                game.Type("Keys.Down");
+                while (!game.Shows("FORWARD MODE"))
+                    game.Type("Keys.Enter");
+                game.Type("Keys.Down");
+                while (!game.Shows("START LEVEL 08"))
+                    game.Type("Keys.Enter");
+                game.Type("Keys.Up");
+                game.Type("Keys.Up");
+                game.Type("Keys.Enter", 1);
+                game.UntilShown("LEVEL 08", 3000);
+
+                GameplayScreen gameplay = game.ScreenManager.GetScreens().OfType<GameplayScreen>().Single();
+                Chacacter player = F<Chacacter>(gameplay, "Player");
+                Boss boss = F<Boss[]>(gameplay, "boss")[3];
+                boss.parameters.weaksPointEnergy = 3;
+                boss.parameters.velocity_add_x = boss.parameters.velocity_add_y = 0;
+                boss.parameters.onWpDestroyed_motionInvert = false;
+                SkipToCore(game, gameplay);
+                GameDriver.SetField(gameplay, "planetoideCoreEnergy", 1f);
+                game.FireUntil(player, () => new Vector3(1, 2, 3), () => gameplay.levelPhase == eLevelPhase.Boss);
+
+                player.InvulnerabilityMilliseconds = int.MaxValue;
+                player.State = ePlayerState.InvulnerabilityNoBlink;
+                BaseModel weakPoints = boss.GetBaseModelPart(2);
+                int weakPointsCount = weakPoints.GetModel().Meshes.Count;
+                for (int killed = 1; killed <= weakPointsCount; killed++)
+                {
+                    Assert.False(boss.GetKilled());
+                    int count = killed;
+                    game.FireUntil(player, () => boss.GetBaseModelPart(0).Position,
+                        () => Enumerable.Range(0, weakPointsCount).Count(i => !weakPoints.GetMeshActive(i)) >= count, 20000);
+                }
+                Assert.True(boss.GetKilled());
+                game.UntilShown("LEVEL COMPLETED", 20000);
+                game.UntilShown("[Textures/menu_credits]", 20000);
+                Assert.Contains("MAIN MENU #FFFF00", game.Screen);
+            }
+        }
+
+        [Fact]
         public void OneShotModeEndsAfterItsLevel()
         {
             using (GameDriver game = new GameDriver())
