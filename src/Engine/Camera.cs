@@ -1,12 +1,11 @@
 using System;
-using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace Orbitroid
 {
     /// <summary>
-    /// Fixed looks from the position of the camera added last along its direction;
+    /// Fixed looks from the position given to Add along its direction;
     /// Orbit follows the target object from OrbitDistance behind it, turned by RotationMatrix.
     /// </summary>
     public enum CameraType
@@ -20,18 +19,8 @@ namespace Orbitroid
     /// </summary>
     public class Camera
     {
-        struct CameraData
-        {
-            public string name;
-            public Vector3 position;
-            public Vector3 direction;
-            public float fieldOfView;
-            public float nearPlane;
-            public float farPlane;
-        }
-
         Viewport viewport;
-        List<CameraData> cameras = new List<CameraData>();
+        Vector3 direction = Vector3.Forward;
         Matrix view = Matrix.Identity;
         float nearPlane = 1f;
         float farPlane = 100000f;
@@ -50,19 +39,11 @@ namespace Orbitroid
         }
 
         /// <summary>
-        /// Adds a camera at a position looking along a direction, and makes it the current one.
+        /// Sets the camera at a position looking along a direction, with its lens.
         /// </summary>
         public void Add(string name, Vector3 position, Vector3 direction, float field_of_view, float near_plane, float far_plane)
         {
-            CameraData data;
-            data.name = name;
-            data.position = position;
-            data.direction = direction;
-            data.fieldOfView = field_of_view;
-            data.nearPlane = near_plane;
-            data.farPlane = far_plane;
-            cameras.Add(data);
-
+            this.direction = direction;
             Position = position;
             FieldOfView = field_of_view;
             nearPlane = near_plane;
@@ -83,10 +64,9 @@ namespace Orbitroid
 
                 view = Matrix.CreateLookAt(Position, TargetObject.Position, RotationMatrix.Up);
             }
-            else if (cameras.Count > 0)
+            else
             {
-                CameraData data = cameras[cameras.Count - 1];
-                view = Matrix.CreateLookAt(Position, Position + data.direction, Vector3.Up);
+                view = Matrix.CreateLookAt(Position, Position + direction, Vector3.Up);
             }
         }
 
@@ -102,7 +82,6 @@ namespace Orbitroid
 
         public void Dispose()
         {
-            cameras.Clear();
             TargetObject = null;
         }
     }

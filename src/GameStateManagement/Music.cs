@@ -97,7 +97,7 @@ namespace Orbitroid
         /// </summary>
         public bool Stopped()
         {
-            return cue == null || cue.IsStopped || !(cue.IsPlaying || cue.IsPaused);
+            return cue == null || !(cue.IsPlaying || cue.IsPaused);
         }
 
         public void Update(GameTime gameTime)

@@ -22,7 +22,6 @@ namespace Orbitroid
 
         InputState input = new InputState();
 
-        GraphicsDeviceManager graphics;
         SpriteBatch spriteBatch;
         Texture2D blankTexture;
 
@@ -62,7 +61,6 @@ namespace Orbitroid
         public ScreenManager(Game game, GraphicsDeviceManager graphics, AudioObjects audio)
             : base(game)
         {
-            this.graphics = graphics;
             AudioObjects = audio;
             music = new Music(audio);
         }

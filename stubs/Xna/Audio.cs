@@ -149,7 +149,6 @@ namespace Microsoft.Xna.Framework.Audio
     public class Cue : IDisposable
     {
         readonly AudioEngine engine;
-        readonly Dictionary<string, float> variables = new Dictionary<string, float>();
 
         internal Cue(AudioEngine engine, string name, string category)
         {
@@ -162,12 +161,9 @@ namespace Microsoft.Xna.Framework.Audio
         public string Name { get; private set; }
         internal string Category { get; private set; }
         public bool IsPrepared { get; private set; }
-        public bool IsPreparing { get { return false; } }
         public bool IsPlaying { get; private set; }
         public bool IsPaused { get; private set; }
         public bool IsStopped { get; private set; }
-        public bool IsStopping { get { return false; } }
-        public bool IsCreated { get { return true; } }
         public bool IsDisposed { get; private set; }
 
         public void Play()
@@ -210,19 +206,6 @@ namespace Microsoft.Xna.Framework.Audio
         {
             if (listener == null || emitter == null)
                 throw new ArgumentNullException(listener == null ? "listener" : "emitter");
-            Listener = listener.Position;
-            Emitter = emitter.Position;
-        }
-
-        public Vector3 Listener { get; private set; }
-        public Vector3 Emitter { get; private set; }
-
-        public void SetVariable(string name, float value) { variables[name] = value; }
-
-        public float GetVariable(string name)
-        {
-            float value;
-            return variables.TryGetValue(name, out value) ? value : 0;
         }
 
         public void Dispose()
@@ -243,12 +226,11 @@ namespace Microsoft.Xna.Framework.Audio
 
     public class AudioEmitter
     {
-        public AudioEmitter() { Forward = Vector3.Forward; Up = Vector3.Up; DopplerScale = 1; }
+        public AudioEmitter() { Forward = Vector3.Forward; Up = Vector3.Up; }
         public Vector3 Position { get; set; }
         public Vector3 Forward { get; set; }
         public Vector3 Up { get; set; }
         public Vector3 Velocity { get; set; }
-        public float DopplerScale { get; set; }
     }
 
     public enum SoundState { Playing, Paused, Stopped }
@@ -287,7 +269,6 @@ namespace Microsoft.Xna.Framework.Audio
         public void Pause() { if (State == SoundState.Playing) State = SoundState.Paused; }
         public void Resume() { if (State == SoundState.Paused) State = SoundState.Playing; }
         public void Stop() { State = SoundState.Stopped; }
-        public void Stop(bool immediate) { State = SoundState.Stopped; }
 
         public void Apply3D(AudioListener listener, AudioEmitter emitter)
         {

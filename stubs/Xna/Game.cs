@@ -24,9 +24,6 @@ namespace Microsoft.Xna.Framework
 
         public TimeSpan TotalGameTime { get; private set; }
         public TimeSpan ElapsedGameTime { get; private set; }
-        public TimeSpan TotalRealTime { get { return TotalGameTime; } }
-        public TimeSpan ElapsedRealTime { get { return ElapsedGameTime; } }
-        public bool IsRunningSlowly { get { return false; } }
     }
 
     public interface IGameComponent
@@ -39,7 +36,6 @@ namespace Microsoft.Xna.Framework
         readonly Dictionary<Type, object> services = new Dictionary<Type, object>();
 
         public void AddService(Type type, object provider) { services.Add(type, provider); }
-        public void RemoveService(Type type) { services.Remove(type); }
         public object GetService(Type type)
         {
             object o;
@@ -151,7 +147,6 @@ namespace Microsoft.Xna.Framework
         public bool IsFixedTimeStep { get; set; }
         public TimeSpan TargetElapsedTime { get; set; }
         public bool IsActive { get { return true; } }
-        public bool IsMouseVisible { get; set; }
 
         public GraphicsDevice GraphicsDevice
         {

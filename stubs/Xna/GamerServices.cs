@@ -80,19 +80,12 @@ namespace Microsoft.Xna.Framework.GamerServices
     {
         static readonly SignedInGamerCollection signedIn = new SignedInGamerCollection();
 
-        public string Gamertag { get; protected set; }
         public static SignedInGamerCollection SignedInGamers { get { return signedIn; } }
     }
 
     public class SignedInGamer : Gamer
     {
-        internal SignedInGamer(string gamertag, PlayerIndex playerIndex)
-        {
-            Gamertag = gamertag;
-            PlayerIndex = playerIndex;
-        }
-
-        public PlayerIndex PlayerIndex { get; private set; }
+        internal SignedInGamer() { }
     }
 
     public class SignedInGamerCollection
@@ -101,7 +94,7 @@ namespace Microsoft.Xna.Framework.GamerServices
 
         internal SignedInGamerCollection()
         {
-            gamers[PlayerIndex.One] = new SignedInGamer("Player", PlayerIndex.One);
+            gamers[PlayerIndex.One] = new SignedInGamer();
         }
 
         public SignedInGamer this[PlayerIndex index]
@@ -113,13 +106,11 @@ namespace Microsoft.Xna.Framework.GamerServices
             }
         }
 
-        public int Count { get { return gamers.Count; } }
-
         /// <summary>The stand-in's own: signs the profile on a pad out (tests) or back in.</summary>
         public void SetSignedIn(PlayerIndex index, bool signedIn)
         {
             if (signedIn)
-                gamers[index] = new SignedInGamer("Player", index);
+                gamers[index] = new SignedInGamer();
             else
                 gamers.Remove(index);
         }

@@ -45,8 +45,6 @@ namespace Microsoft.Xna.Framework
                 GraphicsDevice = new GraphicsDevice(1280, 720);
         }
 
-        public void ApplyChanges() { }
-
         public void Dispose()
         {
             if (GraphicsDevice != null)
@@ -83,8 +81,6 @@ namespace Microsoft.Xna.Framework.Graphics
         public Color(Color rgb, byte a) : this(rgb.R, rgb.G, rgb.B, a) { }
 
         static byte ToByte(float f) { return (byte)Math.Round(MathHelper.Clamp(f, 0, 1) * 255); }
-
-        public Vector3 ToVector3() { return new Vector3(R / 255f, G / 255f, B / 255f); }
 
         public static Color Black { get { return new Color(0, 0, 0); } }
         public static Color White { get { return new Color(255, 255, 255); } }
@@ -134,7 +130,7 @@ namespace Microsoft.Xna.Framework.Graphics
     public class GraphicsDevice : IDisposable
     {
         readonly List<string> drawing = new List<string>();
-        List<string> lastPrinted;
+        IList<string> lastPrinted;
         int frame;
 
         public GraphicsDevice(int width, int height)
@@ -191,7 +187,7 @@ namespace Microsoft.Xna.Framework.Graphics
             drawing.Clear();
             if (lastPrinted != null && lastPrinted.SequenceEqual(LastFrame))
                 return;
-            lastPrinted = LastFrame.ToList();
+            lastPrinted = LastFrame;
             if (!PrintFrames)
                 return;
             Console.WriteLine("--- frame " + frame);

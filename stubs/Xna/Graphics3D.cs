@@ -72,15 +72,11 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public class VertexDeclaration : GraphicsResource
     {
-        readonly VertexElement[] elements;
-
         public VertexDeclaration(GraphicsDevice graphicsDevice, VertexElement[] elements)
         {
             GraphicsDevice = graphicsDevice;
-            this.elements = (VertexElement[])elements.Clone();
         }
 
-        public VertexElement[] GetVertexElements() { return (VertexElement[])elements.Clone(); }
     }
 
     /// <summary>A buffer of real bytes.</summary>
@@ -134,7 +130,7 @@ namespace Microsoft.Xna.Framework.Graphics
 
         public bool IsContentLost { get { return false; } }
 
-        public new void SetData<T>(int offsetInBytes, T[] data, int startIndex, int elementCount, int vertexStride, SetDataOptions options) where T : struct
+        public void SetData<T>(int offsetInBytes, T[] data, int startIndex, int elementCount, int vertexStride, SetDataOptions options) where T : struct
         {
             base.SetData(offsetInBytes, data, startIndex, elementCount, vertexStride);
         }
@@ -173,20 +169,9 @@ namespace Microsoft.Xna.Framework.Graphics
 
         public string Name { get; private set; }
 
-        public void SetValue(bool v) { value = v; }
         public void SetValue(int v) { value = v; }
         public void SetValue(float v) { value = v; }
-        public void SetValue(float[] v) { value = v.Clone(); }
-        public void SetValue(Vector2 v) { value = v; }
-        public void SetValue(Vector3 v) { value = v; }
-        public void SetValue(Vector4 v) { value = v; }
         public void SetValue(Matrix v) { value = v; }
-        public void SetValue(Texture v) { value = v; }
-
-        public float GetValueSingle() { return (float)value; }
-        public Vector3 GetValueVector3() { return (Vector3)value; }
-        public Vector4 GetValueVector4() { return (Vector4)value; }
-        public Matrix GetValueMatrix() { return (Matrix)value; }
     }
 
     public class EffectParameterCollection
@@ -336,7 +321,6 @@ namespace Microsoft.Xna.Framework.Graphics
         public bool LightingEnabled { get; set; }
         public bool VertexColorEnabled { get; set; }
 
-        public void EnableDefaultLighting() { LightingEnabled = true; }
 
         public override Effect Clone(GraphicsDevice device)
         {
@@ -393,10 +377,6 @@ namespace Microsoft.Xna.Framework.Graphics
 
         public int VertexStride { get; internal set; }
         public int NumVertices { get; internal set; }
-        public int PrimitiveCount { get; internal set; }
-        public int StartIndex { get; internal set; }
-        public int BaseVertex { get; internal set; }
-        public int StreamOffset { get; internal set; }
         public VertexDeclaration VertexDeclaration { get; internal set; }
     }
 
@@ -436,7 +416,6 @@ namespace Microsoft.Xna.Framework.Graphics
 
         public ReadOnlyCollection<ModelMesh> Meshes { get; private set; }
         public ModelBoneCollection Bones { get; private set; }
-        public ModelBone Root { get { return Bones[0]; } }
         public object Tag { get; set; }
 
         public void CopyAbsoluteBoneTransformsTo(Matrix[] destinationBoneTransforms)
@@ -446,12 +425,6 @@ namespace Microsoft.Xna.Framework.Graphics
                 ModelBone bone = Bones[i];
                 destinationBoneTransforms[i] = bone.Parent == null ? bone.Transform : bone.Transform * destinationBoneTransforms[bone.Parent.Index];
             }
-        }
-
-        public void CopyBoneTransformsTo(Matrix[] destinationBoneTransforms)
-        {
-            for (int i = 0; i < Bones.Count; i++)
-                destinationBoneTransforms[i] = Bones[i].Transform;
         }
 
         /// <summary>
@@ -529,7 +502,6 @@ namespace Microsoft.Xna.Framework.Graphics
                     mesh = mesh,
                     VertexStride = 24,
                     NumVertices = used.Count,
-                    PrimitiveCount = indices.Count / 3,
                     VertexDeclaration = declaration,
                 };
                 mesh.MeshParts = new ReadOnlyCollection<ModelMeshPart>(new[] { part });

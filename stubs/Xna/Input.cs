@@ -20,12 +20,10 @@ namespace Microsoft.Xna.Framework.Input
     public enum Buttons
     {
         DPadUp = 1, DPadDown = 2, DPadLeft = 4, DPadRight = 8, Start = 16, Back = 32,
-        LeftShoulder = 256, RightShoulder = 512, A = 4096, B = 8192, X = 16384, Y = 32768,
+        A = 4096, B = 8192, X = 16384, Y = 32768,
         LeftTrigger = 1 << 16, RightTrigger = 1 << 17,
         LeftThumbstickUp = 1 << 18, LeftThumbstickDown = 1 << 19, LeftThumbstickLeft = 1 << 20, LeftThumbstickRight = 1 << 21
     }
-
-    public enum ButtonState { Released, Pressed }
 
     public static class InputQueue
     {
@@ -119,7 +117,6 @@ namespace Microsoft.Xna.Framework.Input
 
         public bool IsKeyDown(Keys key) { return keys != null && keys.Contains(key); }
         public bool IsKeyUp(Keys key) { return !IsKeyDown(key); }
-        public Keys[] GetPressedKeys() { return keys == null ? new Keys[0] : keys.ToArray(); }
     }
 
     public static class Keyboard
@@ -135,37 +132,6 @@ namespace Microsoft.Xna.Framework.Input
         public Vector2 Right { get; private set; }
     }
 
-    public struct GamePadTriggers
-    {
-        public GamePadTriggers(float left, float right) { Left = left; Right = right; }
-        public float Left { get; private set; }
-        public float Right { get; private set; }
-    }
-
-    public struct GamePadDPad
-    {
-        internal Buttons held;
-        ButtonState Of(Buttons b) { return (held & b) != 0 ? ButtonState.Pressed : ButtonState.Released; }
-        public ButtonState Up { get { return Of(Buttons.DPadUp); } }
-        public ButtonState Down { get { return Of(Buttons.DPadDown); } }
-        public ButtonState Left { get { return Of(Buttons.DPadLeft); } }
-        public ButtonState Right { get { return Of(Buttons.DPadRight); } }
-    }
-
-    public struct GamePadButtons
-    {
-        internal Buttons held;
-        ButtonState Of(Buttons b) { return (held & b) != 0 ? ButtonState.Pressed : ButtonState.Released; }
-        public ButtonState A { get { return Of(Buttons.A); } }
-        public ButtonState B { get { return Of(Buttons.B); } }
-        public ButtonState X { get { return Of(Buttons.X); } }
-        public ButtonState Y { get { return Of(Buttons.Y); } }
-        public ButtonState Start { get { return Of(Buttons.Start); } }
-        public ButtonState Back { get { return Of(Buttons.Back); } }
-        public ButtonState LeftShoulder { get { return Of(Buttons.LeftShoulder); } }
-        public ButtonState RightShoulder { get { return Of(Buttons.RightShoulder); } }
-    }
-
     public struct GamePadState
     {
         readonly Buttons held;
@@ -179,27 +145,16 @@ namespace Microsoft.Xna.Framework.Input
         public bool IsConnected { get; private set; }
         public bool IsButtonDown(Buttons button) { return (held & button) == button && button != 0; }
         public bool IsButtonUp(Buttons button) { return !IsButtonDown(button); }
-        public GamePadButtons Buttons { get { return new GamePadButtons { held = held }; } }
-        public GamePadDPad DPad { get { return new GamePadDPad { held = held }; } }
-
-        public GamePadTriggers Triggers
-        {
-            get
-            {
-                return new GamePadTriggers((held & Input.Buttons.LeftTrigger) != 0 ? 1 : 0,
-                    (held & Input.Buttons.RightTrigger) != 0 ? 1 : 0);
-            }
-        }
 
         public GamePadThumbSticks ThumbSticks
         {
             get
             {
                 Vector2 left = Vector2.Zero;
-                if ((held & Input.Buttons.LeftThumbstickRight) != 0) left.X += 1;
-                if ((held & Input.Buttons.LeftThumbstickLeft) != 0) left.X -= 1;
-                if ((held & Input.Buttons.LeftThumbstickUp) != 0) left.Y += 1;
-                if ((held & Input.Buttons.LeftThumbstickDown) != 0) left.Y -= 1;
+                if ((held & Buttons.LeftThumbstickRight) != 0) left.X += 1;
+                if ((held & Buttons.LeftThumbstickLeft) != 0) left.X -= 1;
+                if ((held & Buttons.LeftThumbstickUp) != 0) left.Y += 1;
+                if ((held & Buttons.LeftThumbstickDown) != 0) left.Y -= 1;
                 return new GamePadThumbSticks(left, Vector2.Zero);
             }
         }

@@ -12,7 +12,6 @@ namespace Microsoft.Xna.Framework
         public const float PiOver4 = (float)(Math.PI / 4);
 
         public static float ToRadians(float degrees) { return degrees * (float)(Math.PI / 180.0); }
-        public static float ToDegrees(float radians) { return radians * (float)(180.0 / Math.PI); }
         public static float Lerp(float a, float b, float amount) { return a + (b - a) * amount; }
         public static float Clamp(float value, float min, float max) { return value < min ? min : (value > max ? max : value); }
     }
@@ -48,9 +47,6 @@ namespace Microsoft.Xna.Framework
         public int Bottom { get { return Y + Height; } }
         public Point Center { get { return new Point(X + Width / 2, Y + Height / 2); } }
 
-        public bool Contains(int x, int y) { return x >= X && x < Right && y >= Y && y < Bottom; }
-        public bool Intersects(Rectangle r) { return r.X < Right && X < r.Right && r.Y < Bottom && Y < r.Bottom; }
-
         public bool Equals(Rectangle o) { return X == o.X && Y == o.Y && Width == o.Width && Height == o.Height; }
         public override bool Equals(object obj) { return obj is Rectangle && Equals((Rectangle)obj); }
         public override int GetHashCode() { return X ^ Y ^ Width ^ Height; }
@@ -68,17 +64,6 @@ namespace Microsoft.Xna.Framework
         public Vector2(float value) { X = value; Y = value; }
 
         public static Vector2 Zero { get { return new Vector2(0, 0); } }
-        public static Vector2 One { get { return new Vector2(1, 1); } }
-        public static Vector2 UnitX { get { return new Vector2(1, 0); } }
-        public static Vector2 UnitY { get { return new Vector2(0, 1); } }
-
-        public float Length() { return (float)Math.Sqrt(X * X + Y * Y); }
-        public float LengthSquared() { return X * X + Y * Y; }
-        public void Normalize() { float l = Length(); if (l > 0) { X /= l; Y /= l; } }
-        public static Vector2 Normalize(Vector2 v) { v.Normalize(); return v; }
-        public static float Distance(Vector2 a, Vector2 b) { return (a - b).Length(); }
-        public static float Dot(Vector2 a, Vector2 b) { return a.X * b.X + a.Y * b.Y; }
-        public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { return a + (b - a) * t; }
 
         public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.X + b.X, a.Y + b.Y); }
         public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.X - b.X, a.Y - b.Y); }

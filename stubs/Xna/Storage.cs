@@ -10,8 +10,6 @@ namespace Microsoft.Xna.Framework.Storage
     {
         internal StorageDevice() { }
 
-        public bool IsConnected { get { return true; } }
-
         internal static string Root
         {
             get
@@ -27,21 +25,17 @@ namespace Microsoft.Xna.Framework.Storage
         {
             if (string.IsNullOrEmpty(titleName))
                 throw new ArgumentNullException("titleName");
-            return new StorageContainer(this, titleName, Directory.CreateDirectory(Path.Combine(Root, titleName)).FullName);
+            return new StorageContainer(Directory.CreateDirectory(Path.Combine(Root, titleName)).FullName);
         }
     }
 
     public class StorageContainer : IDisposable
     {
-        internal StorageContainer(StorageDevice device, string titleName, string path)
+        internal StorageContainer(string path)
         {
-            StorageDevice = device;
-            TitleName = titleName;
             Path = path;
         }
 
-        public StorageDevice StorageDevice { get; private set; }
-        public string TitleName { get; private set; }
         public string Path { get; private set; }
         public bool IsDisposed { get; private set; }
 

@@ -91,6 +91,23 @@ namespace Orbitroid.Tests
             Assert.True(Shows(text), "the screen never showed " + text);
         }
 
+        /// <summary>Past the shield phase: the level goes on to the attack on the plates.</summary>
+        internal void SkipShield(GameplayScreen gameplay)
+        {
+            Frames(200);
+            Field<BaseModel>(gameplay, "Skud").Active = false;
+            gameplay.levelPhase = eLevelPhase.Attack;
+            gameplay.levelSubPhase = 0;
+        }
+
+        /// <summary>The plate that the TARGET marks, or null when none is left.</summary>
+        internal static Vector3? ZollaTarget(GameplayScreen gameplay)
+        {
+            object data = Field<object>(gameplay, "planetoideData");
+            int target = (int)data.GetType().GetField("meshIndexTarget").GetValue(data);
+            return target < 0 ? (Vector3?)null : Field<BaseModel>(gameplay, "Planetoide").GetBoundingSphere(target).Center;
+        }
+
         /// <summary>A private field of the gameplay screen.</summary>
         public static T Field<T>(object owner, string name)
         {

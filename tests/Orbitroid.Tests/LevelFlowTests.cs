@@ -53,21 +53,6 @@ namespace Orbitroid.Tests
             }
         }
 
-        static void SkipShield(GameDriver game, GameplayScreen gameplay)
-        {
-            game.Frames(200);
-            F<BaseModel>(gameplay, "Skud").Active = false;
-            gameplay.levelPhase = eLevelPhase.Attack;
-            gameplay.levelSubPhase = 0;
-        }
-
-        static Vector3? ZollaTarget(GameplayScreen gameplay)
-        {
-            object data = F<object>(gameplay, "planetoideData");
-            int target = (int)data.GetType().GetField("meshIndexTarget").GetValue(data);
-            return target < 0 ? (Vector3?)null : F<BaseModel>(gameplay, "Planetoide").GetBoundingSphere(target).Center;
-        }
-
         [Fact]
         public void ZolleFallInTargetOrderUntilTheMantleIsDestroyed()
         {
@@ -75,16 +60,16 @@ namespace Orbitroid.Tests
             {
                 GameplayScreen gameplay = game.Play();
                 Chacacter player = F<Chacacter>(gameplay, "Player");
-                SkipShield(game, gameplay);
+                game.SkipShield(gameplay);
 
                 game.UntilShown("TARGET", 100);
                 BaseModel planet = F<BaseModel>(gameplay, "Planetoide");
-                Vector3 first = ZollaTarget(gameplay).Value;
-                game.FireUntil(player, () => ZollaTarget(gameplay), () => player.comboCounter == 1);
-                Assert.NotEqual(first, ZollaTarget(gameplay));
+                Vector3 first = GameDriver.ZollaTarget(gameplay).Value;
+                game.FireUntil(player, () => GameDriver.ZollaTarget(gameplay), () => player.comboCounter == 1);
+                Assert.NotEqual(first, GameDriver.ZollaTarget(gameplay));
                 Assert.True(player.Score > 0);
 
-                game.FireUntil(player, () => ZollaTarget(gameplay), () => game.Shows("PLANETOIDE MANTLE DESTROYED"), 20000);
+                game.FireUntil(player, () => GameDriver.ZollaTarget(gameplay), () => game.Shows("PLANETOIDE MANTLE DESTROYED"), 20000);
                 game.UntilShown("", 10);
                 for (int i = 0; i < 2000 && gameplay.levelPhase != eLevelPhase.Core; i++)
                     game.Game.RunOneFrame();
@@ -94,7 +79,7 @@ namespace Orbitroid.Tests
 
         static void SkipToCore(GameDriver game, GameplayScreen gameplay)
         {
-            SkipShield(game, gameplay);
+            game.SkipShield(gameplay);
             gameplay.levelPhase = eLevelPhase.Core;
             F<BaseModel>(gameplay, "PlanetoideCore").Active = true;
             F<BaseModel>(gameplay, "PlanetoideCore").Visible = true;

@@ -124,16 +124,9 @@ namespace Orbitroid.Tests
             {
                 GameplayScreen gameplay = game.Play();
                 Chacacter player = F<Chacacter>(gameplay, "Player");
-                game.Frames(200);
-                F<BaseModel>(gameplay, "Skud").Active = false;
-                gameplay.levelPhase = eLevelPhase.Attack;
+                game.SkipShield(gameplay);
 
-                game.FireUntil(player, () =>
-                {
-                    object data = F<object>(gameplay, "planetoideData");
-                    int target = (int)data.GetType().GetField("meshIndexTarget").GetValue(data);
-                    return target < 0 ? (Vector3?)null : F<BaseModel>(gameplay, "Planetoide").GetBoundingSphere(target).Center;
-                }, () => player.comboCounter == 10, 20000);
+                game.FireUntil(player, () => GameDriver.ZollaTarget(gameplay), () => player.comboCounter == 10, 20000);
                 game.UntilShown("[Textures/button_a]", 120);
 
                 game.Type("Keys.A", 120);

@@ -29,17 +29,19 @@ namespace Orbitroid
         {
             world = Matrix.Identity;
 
+            if (m.Visible)
+                BeginAlpha(p, gd);
+
             for (int i = 0; i < m.GetModel().Meshes.Count; i++)
             {
                 world = MeshWorld(m, i);
 
                 if (m.Visible)
-                {
-                    BeginAlpha(p, gd);
                     DrawMesh(m, i, p, world);
-                    EndAlpha(p, gd);
-                }
             }
+
+            if (m.Visible)
+                EndAlpha(p, gd);
         }
 
         public static void DrawMesh(BaseModel m, int mesh_index, NormalMapEffectParam p, out Matrix world, BoundingSphereRenderer bsr)
