@@ -567,6 +567,7 @@ namespace Orbitroid
             {
                 JetboyJet.Position = Player.Position;
                 JetboyJet.RotationMatrix = Player.RotationMatrix;
+                particlesPlayerJetEmitter.Update(gameTime, JetboyJet.Position, Player.RotationMatrix);
             }
             else
             {

@@ -521,7 +521,7 @@ namespace Orbitroid
                     //Combo multipler
                     int multiplier = 1; //Standard multiplier
                     int multiplierIndex;
-                    if (rubbleData[index].model.GetAssetName() == "Detriti_a")
+                    if (rubbleData[index].model.GetAssetName().Contains("Detriti_a"))
                     {
                         multiplierIndex = 2;
 

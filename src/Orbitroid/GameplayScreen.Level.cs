@@ -6,7 +6,7 @@ namespace Orbitroid
 {
     partial class GameplayScreen : GameScreen
     {
-        // the cannons of the PowerGun, side by side
+        // the most PowerGun shots in flight at once
         private const int maxPlayerCannon01 = 2;
 
         private const int maxUfosPerFlock = 5;
@@ -152,7 +152,7 @@ namespace Orbitroid
             Planetoide.Scale = 1;
             mirino.model[0].alpha = 1;
             mirino.model[1].alpha = 1;
-            Camera.OrbitDistance = cameraDistance_Near;
+            Camera.OrbitDistance = cameraDistance_Far;
 
             JetboyBomb.Active = false;
             JetboyBomb.Visible = false;

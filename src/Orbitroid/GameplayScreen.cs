@@ -378,6 +378,7 @@ namespace Orbitroid
 
 		ParticleSystem particlesPlayerFireFeedback;
 		ParticleSystem particlesPlayerJet;
+        ParticleEmitter particlesPlayerJetEmitter;
         ParticleSystem particlesExplosionMed;
         ParticleSystem particlesExplosionMed2;
         ParticleSystem particlesExplosionSmall;

@@ -107,6 +107,7 @@ namespace Orbitroid
                 case 6:
                     particlesPlayerFireFeedback = new ParticleSystem(mainGame, Content, "ParticleEffects/Particles_Player_Fire_Feedback");
                     particlesPlayerJet = new ParticleSystem(mainGame, Content, "ParticleEffects/Particles_Player_Jet");
+                    particlesPlayerJetEmitter = new ParticleEmitter(particlesPlayerJet, 100, Vector3.Zero);
                     break;
 
                 case 7:

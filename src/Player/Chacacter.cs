@@ -79,7 +79,7 @@ namespace Orbitroid
         float fireOffset;
         float fireScalingFactor;
         float fireSpinVel;
-        int fireCannons = 1;
+        int fireMaxShots = 1;
         const float fireShotMaxDistance = 4000;
 
         const int bombRechargesForBomb = 5;
@@ -204,11 +204,11 @@ namespace Orbitroid
         }
 
         /// <summary>
-        /// Chooses the gun and how it fires: a volley of cannons shots every frequency ms,
+        /// Chooses the gun and how it fires: a shot every frequency ms while fewer than max_shots of it fly,
         /// at a velocity per frame, growing by scaling per ms and spinning by spin per ms.
         /// </summary>
         public void FireSetUp(FireType type, double frequency, float velocity, float bounding_radius_adjust,
-                              float offset, float spin_vel, float scaling, int cannons)
+                              float offset, float scaling, float spin_vel, int max_shots)
         {
             fireType = type;
             fireFrequency = frequency;
@@ -217,7 +217,7 @@ namespace Orbitroid
             fireOffset = offset;
             fireSpinVel = spin_vel;
             fireScalingFactor = scaling;
-            fireCannons = Math.Max(1, cannons);
+            fireMaxShots = Math.Max(1, max_shots);
             FireHitPower = (int)type + 1;
         }
 
@@ -241,13 +241,10 @@ namespace Orbitroid
             {
                 fireTimer = TimeSpan.FromMilliseconds(fireFrequency);
 
-                // the cannons stand side by side, across the player
-                for (int cannon = 0, i = 0; cannon < fireCannons && i < shots.Length; i++)
+                // one shot from the player, while fewer than fireMaxShots of this gun fly
+                int i = Array.FindIndex(shots, s => !s.active);
+                if (i >= 0 && Array.FindAll(shots, s => s.active).Length < fireMaxShots)
                 {
-                    if (shots[i].active)
-                        continue;
-
-                    float side = (cannon - (fireCannons - 1) / 2.0f) * 40;
                     shots[i].active = true;
                     shots[i].visible = true;
                     shots[i].State = (int)eEntityState.ACTIVE;
@@ -256,9 +253,8 @@ namespace Orbitroid
                     shots[i].BoundingSphereRadiusAdjust = fireBoundingRadiusAdjust;
                     shots[i].CollisionType = CollisionType.BoundingSphere;
                     shots[i].Velocity = RotationMatrix.Forward * fireVelocity;
-                    shots[i].Position = Position + RotationMatrix.Right * side + RotationMatrix.Forward * fireOffset;
+                    shots[i].Position = Position + RotationMatrix.Forward * fireOffset;
                     shots[i].RotationMatrix = RotationMatrix;
-                    cannon++;
                 }
             }
 

@@ -70,6 +70,21 @@ namespace Orbitroid.Tests
         }
 
         [Fact]
+        public void GunFiresAShotAPressWhileFewerThanItsMostFlyAndTheShotsGrow()
+        {
+            player.FireSetUp(FireType.MassiveGun, 20, 40, 1, 0, 0.008f, 0.25f, 2);
+            player.FireShot();
+            for (int i = 0; i < 10; i++)
+                player.UpdateFire(frame);
+
+            BaseModel[] shots = Array.FindAll(GameDriver.Field<BaseModel[][]>(player, "modelFire")[1], s => s.active);
+            Assert.Equal(2, shots.Length);
+            Assert.Equal(1 + 0.008f * 16 * 10, shots[0].Scale, 3);
+            Assert.Equal(new Vector3(0, 0, 1900 - 40 * 10), shots[0].Position);
+            Assert.Equal(new Vector3(0, 0, 1900 - 40 * 8), shots[1].Position);
+        }
+
+        [Fact]
         public void MineLaunchesWarnsAndExplodesUnlessShotBefore()
         {
             MineEnemy mines = new MineEnemy(game.Game, game.Game.Content, game.Game.GraphicsDevice, "Mina", null, player, soundBank);

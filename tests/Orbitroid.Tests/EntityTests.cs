@@ -36,6 +36,11 @@ namespace Orbitroid.Tests
                 model.Draw(1, view, projection);
                 Assert.Equal(100, model.GetBoundingSphere(0).Center.X, 3);
                 Assert.Equal(60, model.GetBoundingSphere(0).Radius, 3);
+
+                model.CollisionType = CollisionType.None;
+                model.Position = new Vector3(0, 100, 0);
+                model.Draw(1, view, projection);
+                Assert.Equal(100, model.GetBoundingSphere(0).Center.Y, 3);
             }
         }
 

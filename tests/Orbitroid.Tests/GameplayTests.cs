@@ -22,6 +22,7 @@ namespace Orbitroid.Tests
                 Assert.Equal(2, game.Screen.Count(l => l == "000000000000000 #E1C832"));
                 Assert.Equal(eLevelPhase.Skud, gameplay.levelPhase);
                 Assert.Equal(8, GameDriver.Field<int>(gameplay, "skudCellSequenceNum") * 2);
+                Assert.True(GameDriver.Field<ParticleSystem>(gameplay, "particlesPlayerJet").ActiveParticles > 0);
             }
         }
 
@@ -54,8 +55,8 @@ namespace Orbitroid.Tests
 
                 game.Type("Buttons.LeftThumbstickLeft 20");
                 int score = player.Score;
-                game.Type("Keys.Q 90");
-                Assert.True(player.Score > score);
+                BaseModel skud = GameDriver.Field<BaseModel>(gameplay, "Skud");
+                game.FireUntil(player, () => skud.GetBoundingSphere(skud.GetMeshIndex("Cell_Seq_01")).Center, () => player.Score > score, 600);
             }
         }
 

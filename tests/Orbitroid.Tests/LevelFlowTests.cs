@@ -26,7 +26,9 @@ namespace Orbitroid.Tests
                 GameplayScreen gameplay = game.Play();
                 Chacacter player = F<Chacacter>(gameplay, "Player");
                 BaseModel skud = F<BaseModel>(gameplay, "Skud");
+                Camera camera = F<Camera>(gameplay, "Camera");
                 game.Frames(200);
+                Assert.Equal(3800, camera.OrbitDistance);
 
                 game.FireUntil(player, () => Cell(skud, "Cell_Seq_02"), () => !skud.GetMeshActive(skud.GetMeshIndex("Cell_Seq_02")));
                 Assert.Equal(0, F<int>(gameplay, "skudCellSequenceCounter"));
@@ -50,6 +52,8 @@ namespace Orbitroid.Tests
                 game.UntilShown("GO FOR RUSH ATTACK");
                 game.Frames(10);
                 Assert.Equal(eLevelPhase.Attack, gameplay.levelPhase);
+                game.Frames(600);
+                Assert.InRange(camera.OrbitDistance, 2800, 2836);
             }
         }
 

@@ -162,5 +162,22 @@ namespace Orbitroid.Tests
                 Assert.Equal(3, player.Bomb);
             }
         }
+
+        [Fact]
+        public void RubbleOfTheFirstKindGivesTheBiggerComboBonus()
+        {
+            using (GameDriver game = new GameDriver())
+            {
+                GameplayScreen gameplay = game.Play();
+                Chacacter player = F<Chacacter>(gameplay, "Player");
+                game.Frames(400);
+                Rubbles rubbles = F<Rubbles[]>(gameplay, "planetoideDetriti")[0];
+                rubbles.rubbleData[0].model.Position = player.Position + new Vector3(0, 0, -200);
+                rubbles.rubbleData[0].model.Velocity = Vector3.Up;
+                gameplay.RubbleBonusStart(ref rubbles.rubbleData, 0);
+                game.Frames(600);
+                Assert.Equal(3, player.Multiplier);
+            }
+        }
     }
 }

@@ -21,14 +21,14 @@ namespace Orbitroid
     }
 
     /// <summary>
-    /// How a model takes part in collisions: None and Null take no part.
+    /// How a model takes part in collisions: None and Null take no part, and Null keeps no bounds.
     /// </summary>
     public enum CollisionType
     {
         None,
         BoundingSphere,
         BoundingBox,
-        Null = None
+        Null
     }
 
     /// <summary>
