@@ -31,6 +31,7 @@ namespace Orbitroid
                 content = new ContentManager(ScreenManager.Game.Services, "Content");
 
             texCredits = content.Load<Texture2D>(@"Textures\menu_credits");
+            ScreenManager.fadeInOutOverall.DrawingEnabled = false;
         }
 
         public override void UnloadContent()

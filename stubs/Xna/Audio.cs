@@ -23,7 +23,7 @@ namespace Microsoft.Xna.Framework.Audio
         }
     }
 
-    public class AudioEngine : IDisposable
+    public class AudioEngine
     {
         internal readonly Dictionary<string, float> volumes = new Dictionary<string, float>();
         internal readonly List<Cue> cues = new List<Cue>();
@@ -35,8 +35,6 @@ namespace Microsoft.Xna.Framework.Audio
                     volumes[line.Trim()] = 1f;
         }
 
-        public bool IsDisposed { get; private set; }
-
         public AudioCategory GetCategory(string name)
         {
             if (!volumes.ContainsKey(name))
@@ -47,11 +45,6 @@ namespace Microsoft.Xna.Framework.Audio
         public void Update()
         {
             cues.RemoveAll(c => c.IsDisposed || c.IsStopped);
-        }
-
-        public void Dispose()
-        {
-            IsDisposed = true;
         }
     }
 
@@ -66,8 +59,6 @@ namespace Microsoft.Xna.Framework.Audio
         }
 
         public string Name { get; private set; }
-
-        public float Volume { get { return engine.volumes[Name]; } }
 
         public void SetVolume(float volume)
         {
@@ -87,32 +78,17 @@ namespace Microsoft.Xna.Framework.Audio
             foreach (Cue cue in Cues())
                 cue.Stop(options);
         }
-
-        public void Pause()
-        {
-            foreach (Cue cue in Cues())
-                cue.Pause();
-        }
-
-        public void Resume()
-        {
-            foreach (Cue cue in Cues())
-                cue.Resume();
-        }
     }
 
-    public class WaveBank : IDisposable
+    public class WaveBank
     {
         public WaveBank(AudioEngine audioEngine, string waveBankFilename)
         {
             AudioFiles.Open(waveBankFilename);
         }
-
-        public bool IsDisposed { get; private set; }
-        public void Dispose() { IsDisposed = true; }
     }
 
-    public class SoundBank : IDisposable
+    public class SoundBank
     {
         readonly AudioEngine engine;
         readonly Dictionary<string, string> categories = new Dictionary<string, string>();
@@ -128,8 +104,6 @@ namespace Microsoft.Xna.Framework.Audio
             }
         }
 
-        public bool IsDisposed { get; private set; }
-
         public Cue GetCue(string name)
         {
             string category;
@@ -142,8 +116,6 @@ namespace Microsoft.Xna.Framework.Audio
         {
             GetCue(name).Play();
         }
-
-        public void Dispose() { IsDisposed = true; }
     }
 
     public class Cue : IDisposable
@@ -217,35 +189,24 @@ namespace Microsoft.Xna.Framework.Audio
 
     public class AudioListener
     {
-        public AudioListener() { Forward = Vector3.Forward; Up = Vector3.Up; }
         public Vector3 Position { get; set; }
-        public Vector3 Forward { get; set; }
-        public Vector3 Up { get; set; }
-        public Vector3 Velocity { get; set; }
     }
 
     public class AudioEmitter
     {
-        public AudioEmitter() { Forward = Vector3.Forward; Up = Vector3.Up; }
         public Vector3 Position { get; set; }
-        public Vector3 Forward { get; set; }
-        public Vector3 Up { get; set; }
-        public Vector3 Velocity { get; set; }
     }
 
     public enum SoundState { Playing, Paused, Stopped }
 
     /// <summary>A sound effect read from a .wav asset; it makes no sound.</summary>
-    public class SoundEffect : IDisposable
+    public class SoundEffect
     {
         internal SoundEffect(string name) { Name = name; }
 
         public string Name { get; private set; }
-        public bool IsDisposed { get; private set; }
 
         public SoundEffectInstance CreateInstance() { return new SoundEffectInstance(this); }
-
-        public void Dispose() { IsDisposed = true; }
     }
 
     public class SoundEffectInstance : IDisposable
@@ -266,15 +227,7 @@ namespace Microsoft.Xna.Framework.Audio
         public bool IsDisposed { get; private set; }
 
         public void Play() { State = SoundState.Playing; }
-        public void Pause() { if (State == SoundState.Playing) State = SoundState.Paused; }
-        public void Resume() { if (State == SoundState.Paused) State = SoundState.Playing; }
         public void Stop() { State = SoundState.Stopped; }
-
-        public void Apply3D(AudioListener listener, AudioEmitter emitter)
-        {
-            if (listener == null || emitter == null)
-                throw new ArgumentNullException(listener == null ? "listener" : "emitter");
-        }
 
         public void Dispose() { IsDisposed = true; State = SoundState.Stopped; }
     }

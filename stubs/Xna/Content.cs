@@ -16,7 +16,7 @@ namespace Microsoft.Xna.Framework.Content
         public ContentLoadException(string message, Exception inner) : base(message, inner) { }
     }
 
-    public class ContentManager : IDisposable
+    public class ContentManager
     {
         internal delegate object Loader(ContentManager manager, string path, string asset);
 
@@ -93,11 +93,6 @@ namespace Microsoft.Xna.Framework.Content
             }
             loaded.Clear();
         }
-
-        public void Dispose()
-        {
-            Unload();
-        }
     }
 
     /// <summary>
@@ -113,8 +108,6 @@ namespace Microsoft.Xna.Framework.Content
             this.manager = manager;
             lines = new Queue<string>(File.ReadAllLines(path).Select(l => l.Trim()).Where(l => l.Length > 0));
         }
-
-        public ContentManager ContentManager { get { return manager; } }
 
         string Next()
         {

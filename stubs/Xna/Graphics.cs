@@ -20,7 +20,7 @@ namespace Microsoft.Xna.Framework
         void CreateDevice();
     }
 
-    public class GraphicsDeviceManager : IGraphicsDeviceService, IGraphicsDeviceManager, IDisposable
+    public class GraphicsDeviceManager : IGraphicsDeviceService, IGraphicsDeviceManager
     {
         public GraphicsDeviceManager(Game game)
         {
@@ -38,17 +38,11 @@ namespace Microsoft.Xna.Framework
         public ShaderProfile MinimumVertexShaderProfile { get; set; }
         public ShaderProfile MinimumPixelShaderProfile { get; set; }
 
-        /// <summary>The stand-in's back buffer is always 1280x720, the size the game asks for.</summary>
+        /// <summary>The back buffer has the preferred size that the game sets.</summary>
         public void CreateDevice()
         {
             if (GraphicsDevice == null)
-                GraphicsDevice = new GraphicsDevice(1280, 720);
-        }
-
-        public void Dispose()
-        {
-            if (GraphicsDevice != null)
-                GraphicsDevice.Dispose();
+                GraphicsDevice = new GraphicsDevice(PreferredBackBufferWidth, PreferredBackBufferHeight);
         }
     }
 }
@@ -72,13 +66,10 @@ namespace Microsoft.Xna.Framework.Graphics
 
         public Color(byte r, byte g, byte b) : this(r, g, b, 255) { }
         public Color(byte r, byte g, byte b, byte a) { R = r; G = g; B = b; A = a; }
-        public Color(float r, float g, float b) : this(r, g, b, 1f) { }
         public Color(float r, float g, float b, float a)
         {
             R = ToByte(r); G = ToByte(g); B = ToByte(b); A = ToByte(a);
         }
-        public Color(Vector3 rgb) : this(rgb.X, rgb.Y, rgb.Z) { }
-        public Color(Color rgb, byte a) : this(rgb.R, rgb.G, rgb.B, a) { }
 
         static byte ToByte(float f) { return (byte)Math.Round(MathHelper.Clamp(f, 0, 1) * 255); }
 
@@ -90,13 +81,10 @@ namespace Microsoft.Xna.Framework.Graphics
         public static Color Gold { get { return new Color(255, 215, 0); } }
         public static Color LightGreen { get { return new Color(144, 238, 144); } }
         public static Color LightSalmon { get { return new Color(255, 160, 122); } }
-        public static Color TransparentBlack { get { return new Color(0, 0, 0, 0); } }
 
         public bool Equals(Color o) { return R == o.R && G == o.G && B == o.B && A == o.A; }
         public override bool Equals(object obj) { return obj is Color && Equals((Color)obj); }
         public override int GetHashCode() { return R | (G << 8) | (B << 16) | (A << 24); }
-        public static bool operator ==(Color a, Color b) { return a.Equals(b); }
-        public static bool operator !=(Color a, Color b) { return !a.Equals(b); }
 
         /// <summary>The colour as the printed screen shows it: #RRGGBB, alpha left out.</summary>
         public override string ToString() { return "#" + R.ToString("X2") + G.ToString("X2") + B.ToString("X2"); }
@@ -127,7 +115,7 @@ namespace Microsoft.Xna.Framework.Graphics
         public Rectangle TitleSafeArea { get { return new Rectangle(X, Y, Width, Height); } }
     }
 
-    public class GraphicsDevice : IDisposable
+    public class GraphicsDevice
     {
         readonly List<string> drawing = new List<string>();
         IList<string> lastPrinted;
@@ -143,7 +131,6 @@ namespace Microsoft.Xna.Framework.Graphics
         }
 
         public Viewport Viewport { get; set; }
-        public bool IsDisposed { get; private set; }
         public RenderState RenderState { get; private set; }
         public VertexDeclaration VertexDeclaration { get; set; }
         public VertexStream[] Vertices { get; private set; }
@@ -195,23 +182,15 @@ namespace Microsoft.Xna.Framework.Graphics
                 Console.WriteLine(line);
             Console.Out.Flush();
         }
-
-        public void Dispose()
-        {
-            IsDisposed = true;
-        }
     }
 
     public abstract class GraphicsResource : IDisposable
     {
         public string Name { get; set; }
-        public bool IsDisposed { get; private set; }
         public GraphicsDevice GraphicsDevice { get; protected set; }
 
-        public void Dispose()
-        {
-            IsDisposed = true;
-        }
+        /// <summary>A headless resource holds nothing to release.</summary>
+        public void Dispose() { }
     }
 
     public abstract class Texture : GraphicsResource
@@ -307,15 +286,8 @@ namespace Microsoft.Xna.Framework.Graphics
         }
 
         public void Draw(Texture2D texture, Rectangle destination, Color color) { DrawTexture(texture, color); }
-        public void Draw(Texture2D texture, Vector2 position, Color color) { DrawTexture(texture, color); }
-        public void Draw(Texture2D texture, Rectangle destination, Rectangle? source, Color color) { DrawTexture(texture, color); }
-        public void Draw(Texture2D texture, Vector2 position, Rectangle? source, Color color) { DrawTexture(texture, color); }
         public void Draw(Texture2D texture, Vector2 position, Rectangle? source, Color color, float rotation,
             Vector2 origin, float scale, SpriteEffects effects, float layerDepth) { DrawTexture(texture, color); }
-        public void Draw(Texture2D texture, Vector2 position, Rectangle? source, Color color, float rotation,
-            Vector2 origin, Vector2 scale, SpriteEffects effects, float layerDepth) { DrawTexture(texture, color); }
-        public void Draw(Texture2D texture, Rectangle destination, Rectangle? source, Color color, float rotation,
-            Vector2 origin, SpriteEffects effects, float layerDepth) { DrawTexture(texture, color); }
 
         void DrawText(SpriteFont font, string text, Color color)
         {
@@ -331,7 +303,5 @@ namespace Microsoft.Xna.Framework.Graphics
         public void DrawString(SpriteFont font, string text, Vector2 position, Color color) { DrawText(font, text, color); }
         public void DrawString(SpriteFont font, string text, Vector2 position, Color color, float rotation,
             Vector2 origin, float scale, SpriteEffects effects, float layerDepth) { DrawText(font, text, color); }
-        public void DrawString(SpriteFont font, string text, Vector2 position, Color color, float rotation,
-            Vector2 origin, Vector2 scale, SpriteEffects effects, float layerDepth) { DrawText(font, text, color); }
     }
 }

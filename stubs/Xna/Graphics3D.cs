@@ -128,8 +128,6 @@ namespace Microsoft.Xna.Framework.Graphics
         public DynamicVertexBuffer(GraphicsDevice graphicsDevice, int sizeInBytes, BufferUsage usage)
             : base(graphicsDevice, sizeInBytes, usage) { }
 
-        public bool IsContentLost { get { return false; } }
-
         public void SetData<T>(int offsetInBytes, T[] data, int startIndex, int elementCount, int vertexStride, SetDataOptions options) where T : struct
         {
             base.SetData(offsetInBytes, data, startIndex, elementCount, vertexStride);
@@ -236,8 +234,6 @@ namespace Microsoft.Xna.Framework.Graphics
         readonly List<EffectTechnique> techniques = new List<EffectTechnique>();
 
         internal EffectTechniqueCollection(Effect effect) { this.effect = effect; }
-
-        public int Count { get { return techniques.Count; } }
 
         public EffectTechnique this[int index]
         {

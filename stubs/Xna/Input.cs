@@ -127,9 +127,8 @@ namespace Microsoft.Xna.Framework.Input
 
     public struct GamePadThumbSticks
     {
-        public GamePadThumbSticks(Vector2 left, Vector2 right) { Left = left; Right = right; }
+        public GamePadThumbSticks(Vector2 left) { Left = left; }
         public Vector2 Left { get; private set; }
-        public Vector2 Right { get; private set; }
     }
 
     public struct GamePadState
@@ -155,7 +154,7 @@ namespace Microsoft.Xna.Framework.Input
                 if ((held & Buttons.LeftThumbstickLeft) != 0) left.X -= 1;
                 if ((held & Buttons.LeftThumbstickUp) != 0) left.Y += 1;
                 if ((held & Buttons.LeftThumbstickDown) != 0) left.Y -= 1;
-                return new GamePadThumbSticks(left, Vector2.Zero);
+                return new GamePadThumbSticks(left);
             }
         }
     }

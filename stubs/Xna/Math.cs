@@ -6,7 +6,6 @@ namespace Microsoft.Xna.Framework
 {
     public static class MathHelper
     {
-        public const float Pi = (float)Math.PI;
         public const float TwoPi = (float)(Math.PI * 2);
         public const float PiOver2 = (float)(Math.PI / 2);
         public const float PiOver4 = (float)(Math.PI / 4);
@@ -27,8 +26,6 @@ namespace Microsoft.Xna.Framework
         public bool Equals(Point other) { return X == other.X && Y == other.Y; }
         public override bool Equals(object obj) { return obj is Point && Equals((Point)obj); }
         public override int GetHashCode() { return X ^ (Y << 16); }
-        public static bool operator ==(Point a, Point b) { return a.Equals(b); }
-        public static bool operator !=(Point a, Point b) { return !a.Equals(b); }
     }
 
     [Serializable]
@@ -50,8 +47,6 @@ namespace Microsoft.Xna.Framework
         public bool Equals(Rectangle o) { return X == o.X && Y == o.Y && Width == o.Width && Height == o.Height; }
         public override bool Equals(object obj) { return obj is Rectangle && Equals((Rectangle)obj); }
         public override int GetHashCode() { return X ^ Y ^ Width ^ Height; }
-        public static bool operator ==(Rectangle a, Rectangle b) { return a.Equals(b); }
-        public static bool operator !=(Rectangle a, Rectangle b) { return !a.Equals(b); }
     }
 
     [Serializable]
@@ -61,20 +56,13 @@ namespace Microsoft.Xna.Framework
         public float Y;
 
         public Vector2(float x, float y) { X = x; Y = y; }
-        public Vector2(float value) { X = value; Y = value; }
 
         public static Vector2 Zero { get { return new Vector2(0, 0); } }
 
         public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.X + b.X, a.Y + b.Y); }
         public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.X - b.X, a.Y - b.Y); }
-        public static Vector2 operator -(Vector2 a) { return new Vector2(-a.X, -a.Y); }
-        public static Vector2 operator *(Vector2 a, Vector2 b) { return new Vector2(a.X * b.X, a.Y * b.Y); }
         public static Vector2 operator *(Vector2 a, float s) { return new Vector2(a.X * s, a.Y * s); }
-        public static Vector2 operator *(float s, Vector2 a) { return new Vector2(a.X * s, a.Y * s); }
         public static Vector2 operator /(Vector2 a, float s) { return new Vector2(a.X / s, a.Y / s); }
-        public static Vector2 operator /(Vector2 a, Vector2 b) { return new Vector2(a.X / b.X, a.Y / b.Y); }
-        public static bool operator ==(Vector2 a, Vector2 b) { return a.Equals(b); }
-        public static bool operator !=(Vector2 a, Vector2 b) { return !a.Equals(b); }
 
         public bool Equals(Vector2 o) { return X == o.X && Y == o.Y; }
         public override bool Equals(object obj) { return obj is Vector2 && Equals((Vector2)obj); }
@@ -91,16 +79,12 @@ namespace Microsoft.Xna.Framework
 
         public Vector3(float x, float y, float z) { X = x; Y = y; Z = z; }
         public Vector3(float value) { X = value; Y = value; Z = value; }
-        public Vector3(Vector2 xy, float z) { X = xy.X; Y = xy.Y; Z = z; }
 
         public static Vector3 Zero { get { return new Vector3(0, 0, 0); } }
         public static Vector3 One { get { return new Vector3(1, 1, 1); } }
         public static Vector3 UnitX { get { return new Vector3(1, 0, 0); } }
-        public static Vector3 UnitY { get { return new Vector3(0, 1, 0); } }
-        public static Vector3 UnitZ { get { return new Vector3(0, 0, 1); } }
         public static Vector3 Up { get { return new Vector3(0, 1, 0); } }
         public static Vector3 Down { get { return new Vector3(0, -1, 0); } }
-        public static Vector3 Right { get { return new Vector3(1, 0, 0); } }
         public static Vector3 Left { get { return new Vector3(-1, 0, 0); } }
         public static Vector3 Forward { get { return new Vector3(0, 0, -1); } }
         public static Vector3 Backward { get { return new Vector3(0, 0, 1); } }
@@ -117,11 +101,9 @@ namespace Microsoft.Xna.Framework
             return new Vector3(a.Y * b.Z - a.Z * b.Y, a.Z * b.X - a.X * b.Z, a.X * b.Y - a.Y * b.X);
         }
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { return a + (b - a) * t; }
-        public static Vector3 Subtract(Vector3 a, Vector3 b) { return a - b; }
         public static void Subtract(ref Vector3 a, ref Vector3 b, out Vector3 result) { result = a - b; }
         public static void Cross(ref Vector3 a, ref Vector3 b, out Vector3 result) { result = Cross(a, b); }
         public static void Dot(ref Vector3 a, ref Vector3 b, out float result) { result = Dot(a, b); }
-        public static void Normalize(ref Vector3 v, out Vector3 result) { result = Normalize(v); }
 
         public static Vector3 Transform(Vector3 v, Matrix m)
         {
@@ -139,22 +121,15 @@ namespace Microsoft.Xna.Framework
                                v.X * m.M13 + v.Y * m.M23 + v.Z * m.M33);
         }
 
-        public static Vector3 Transform(Vector3 v, Quaternion q)
-        {
-            return Transform(v, Matrix.CreateFromQuaternion(q));
-        }
-
         public static Vector3 Min(Vector3 a, Vector3 b) { return new Vector3(Math.Min(a.X, b.X), Math.Min(a.Y, b.Y), Math.Min(a.Z, b.Z)); }
         public static Vector3 Max(Vector3 a, Vector3 b) { return new Vector3(Math.Max(a.X, b.X), Math.Max(a.Y, b.Y), Math.Max(a.Z, b.Z)); }
 
         public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.X + b.X, a.Y + b.Y, a.Z + b.Z); }
         public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.X - b.X, a.Y - b.Y, a.Z - b.Z); }
         public static Vector3 operator -(Vector3 a) { return new Vector3(-a.X, -a.Y, -a.Z); }
-        public static Vector3 operator *(Vector3 a, Vector3 b) { return new Vector3(a.X * b.X, a.Y * b.Y, a.Z * b.Z); }
         public static Vector3 operator *(Vector3 a, float s) { return new Vector3(a.X * s, a.Y * s, a.Z * s); }
         public static Vector3 operator *(float s, Vector3 a) { return new Vector3(a.X * s, a.Y * s, a.Z * s); }
         public static Vector3 operator /(Vector3 a, float s) { return new Vector3(a.X / s, a.Y / s, a.Z / s); }
-        public static Vector3 operator /(Vector3 a, Vector3 b) { return new Vector3(a.X / b.X, a.Y / b.Y, a.Z / b.Z); }
         public static bool operator ==(Vector3 a, Vector3 b) { return a.Equals(b); }
         public static bool operator !=(Vector3 a, Vector3 b) { return !a.Equals(b); }
 

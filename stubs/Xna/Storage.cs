@@ -37,8 +37,8 @@ namespace Microsoft.Xna.Framework.Storage
         }
 
         public string Path { get; private set; }
-        public bool IsDisposed { get; private set; }
 
-        public void Dispose() { IsDisposed = true; }
+        /// <summary>The folder stays; nothing is held open.</summary>
+        public void Dispose() { }
     }
 }

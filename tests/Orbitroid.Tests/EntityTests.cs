@@ -69,7 +69,7 @@ namespace Orbitroid.Tests
                 b.SetMeshActive(0, true);
                 Assert.False(collisions.Check_BS_BS(a, b));
 
-                Ray ray = new Ray(new Vector3(61, 0, 1000), -Vector3.UnitZ);
+                Ray ray = new Ray(new Vector3(61, 0, 1000), Vector3.Forward);
                 Assert.Equal(970, collisions.RayIntersectsModel(ray, c).Value, 2);
                 Assert.Null(collisions.RayIntersectsModel(ray, a));
                 Assert.True(collisions.Intersect_BS_BS(c, new BoundingSphere(new Vector3(61, 0, 100), 71)));
@@ -100,7 +100,7 @@ namespace Orbitroid.Tests
                 target.Draw(1, view, projection);
                 FireEnemy fire = Fire(game, target);
                 fire.SetUp(200, 20, 1, 0, 0, 0.01f, 1);
-                fire.Shot(Vector3.Zero, Vector3.UnitZ);
+                fire.Shot(Vector3.Zero, Vector3.Backward);
 
                 GameTime frame = new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(16));
                 BaseModel hit = null;
@@ -130,7 +130,7 @@ namespace Orbitroid.Tests
                 fire.FireType = eFireEnemyType.Radial;
                 fire.radial.numPoints = 20;
                 fire.FireTimer = TimeSpan.FromMilliseconds(-1);
-                fire.Shot(Vector3.Zero, Vector3.UnitZ);
+                fire.Shot(Vector3.Zero, Vector3.Backward);
                 fire.UpdateFire(new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(16)));
 
                 Assert.Equal(20, fire.GetShotsActive());
@@ -152,7 +152,7 @@ namespace Orbitroid.Tests
                 ParticleSystem particles = new ParticleSystem(game.Game, game.Game.Content, "ParticleEffects/Particles_Explosion_Small");
                 game.Game.Components.Add(particles);
                 for (int i = 0; i < 5; i++)
-                    particles.AddParticle(Vector3.Zero, Vector3.UnitY, Matrix.Identity);
+                    particles.AddParticle(Vector3.Zero, Vector3.Up, Matrix.Identity);
                 Assert.Equal(5, particles.ActiveParticles);
 
                 game.Frames(55);

@@ -61,7 +61,7 @@ namespace Orbitroid.Tests
             Vector3 right = Vector3.Cross(Vector3.Up, back);
             if (right.Length() < 0.01f)
                 right = Vector3.Cross(Vector3.Forward, back);
-            right.Normalize();
+            right = Vector3.Normalize(right);
             Vector3 up = Vector3.Cross(back, right);
             SetField(player, "orbitRotation", new Matrix(right.X, right.Y, right.Z, 0, up.X, up.Y, up.Z, 0, back.X, back.Y, back.Z, 0, 0, 0, 0, 1));
         }

@@ -156,7 +156,13 @@ namespace Orbitroid.Tests
                 Assert.True(boss.GetKilled());
                 game.UntilShown("LEVEL COMPLETED", 20000);
                 game.UntilShown("[Textures/menu_credits]", 20000);
+                game.Frames(60);
+                Assert.True(game.Shows("CREDITS"));
                 Assert.Contains("MAIN MENU #FFFF00", game.Screen);
+                Assert.NotEqual("[Textures/blank]", game.Screen.Last());
+                game.Type("Keys.Enter");
+                game.Until("PLAY GAME");
+                Assert.NotEqual("[Textures/blank]", game.Screen.Last());
             }
         }
 
