@@ -149,6 +149,10 @@ namespace Orbitroid.Tests
                 player.Bomb = 2;
                 Bonus bonus = F<Bonus>(gameplay, "bonusUfoPerfect");
                 bonus.Start(player.Position + new Vector3(0, 0, -200), Vector3.Up, Matrix.Identity, 0.01f, 0.01f, 0, 0, 5, 1, 5, 0, player);
+                Rubbles rubbles = F<Rubbles[]>(gameplay, "planetoideDetriti")[0];
+                rubbles.rubbleData[0].model.Position = player.Position + new Vector3(0, 0, -200);
+                rubbles.rubbleData[0].model.Velocity = Vector3.Up;
+                gameplay.RubbleBonusStart(ref rubbles.rubbleData, 0);
 
                 HashSet<string> seen = new HashSet<string>();
                 for (int i = 0; i < 600; i++)
@@ -160,22 +164,6 @@ namespace Orbitroid.Tests
                 Assert.Contains("+ 5SEC #00F000", seen);
                 Assert.Contains("+ 1 GIGA BOMB #00F000", seen);
                 Assert.Equal(3, player.Bomb);
-            }
-        }
-
-        [Fact]
-        public void RubbleOfTheFirstKindGivesTheBiggerComboBonus()
-        {
-            using (GameDriver game = new GameDriver())
-            {
-                GameplayScreen gameplay = game.Play();
-                Chacacter player = F<Chacacter>(gameplay, "Player");
-                game.Frames(400);
-                Rubbles rubbles = F<Rubbles[]>(gameplay, "planetoideDetriti")[0];
-                rubbles.rubbleData[0].model.Position = player.Position + new Vector3(0, 0, -200);
-                rubbles.rubbleData[0].model.Velocity = Vector3.Up;
-                gameplay.RubbleBonusStart(ref rubbles.rubbleData, 0);
-                game.Frames(600);
                 Assert.Equal(3, player.Multiplier);
             }
         }
