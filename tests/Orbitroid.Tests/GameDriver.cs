@@ -100,6 +100,13 @@ namespace Orbitroid.Tests
             gameplay.levelSubPhase = 0;
         }
 
+        /// <summary>The centre of a shield cell, or null once it is gone.</summary>
+        internal static Vector3? Cell(BaseModel skud, string name)
+        {
+            int i = skud.GetMeshIndex(name);
+            return skud.GetMeshActive(i) ? skud.GetBoundingSphere(i).Center : (Vector3?)null;
+        }
+
         /// <summary>The plate that the TARGET marks, or null when none is left.</summary>
         internal static Vector3? ZollaTarget(GameplayScreen gameplay)
         {

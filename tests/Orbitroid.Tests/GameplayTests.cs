@@ -56,7 +56,7 @@ namespace Orbitroid.Tests
                 game.Type("Buttons.LeftThumbstickLeft 20");
                 int score = player.Score;
                 BaseModel skud = GameDriver.Field<BaseModel>(gameplay, "Skud");
-                game.FireUntil(player, () => skud.GetBoundingSphere(skud.GetMeshIndex("Cell_Seq_01")).Center, () => player.Score > score, 600);
+                game.FireUntil(player, () => GameDriver.Cell(skud, "Cell_Seq_01"), () => player.Score > score, 600);
             }
         }
 

@@ -12,12 +12,6 @@ namespace Orbitroid.Tests
     {
         static T F<T>(object o, string name) { return GameDriver.Field<T>(o, name); }
 
-        static Vector3? Cell(BaseModel skud, string name)
-        {
-            int i = skud.GetMeshIndex(name);
-            return skud.GetMeshActive(i) ? skud.GetBoundingSphere(i).Center : (Vector3?)null;
-        }
-
         [Fact]
         public void ShieldCellsFallInOrderThenTheLockedCells()
         {
@@ -30,7 +24,7 @@ namespace Orbitroid.Tests
                 game.Frames(200);
                 Assert.Equal(3800, camera.OrbitDistance);
 
-                game.FireUntil(player, () => Cell(skud, "Cell_Seq_02"), () => !skud.GetMeshActive(skud.GetMeshIndex("Cell_Seq_02")));
+                game.FireUntil(player, () => GameDriver.Cell(skud, "Cell_Seq_02"), () => !skud.GetMeshActive(skud.GetMeshIndex("Cell_Seq_02")));
                 Assert.Equal(0, F<int>(gameplay, "skudCellSequenceCounter"));
                 game.Frames(120);
                 Assert.True(skud.GetMeshActive(skud.GetMeshIndex("Cell_Seq_02")));
@@ -38,7 +32,7 @@ namespace Orbitroid.Tests
                 for (int n = 1; n <= 4; n++)
                 {
                     string cell = "Cell_Seq_0" + n;
-                    game.FireUntil(player, () => Cell(skud, cell), () => !skud.GetMeshActive(skud.GetMeshIndex(cell)));
+                    game.FireUntil(player, () => GameDriver.Cell(skud, cell), () => !skud.GetMeshActive(skud.GetMeshIndex(cell)));
                     Assert.Equal(n, F<int>(gameplay, "skudCellSequenceCounter"));
                 }
                 game.UntilShown("CELLS UNLOCKED");
@@ -46,7 +40,7 @@ namespace Orbitroid.Tests
                 for (int n = 1; n <= 4; n++)
                 {
                     string cell = "Cell_Locked_0" + n;
-                    game.FireUntil(player, () => Cell(skud, cell), () => !skud.GetMeshActive(skud.GetMeshIndex(cell)));
+                    game.FireUntil(player, () => GameDriver.Cell(skud, cell), () => !skud.GetMeshActive(skud.GetMeshIndex(cell)));
                 }
                 game.UntilShown("SHIELD DESTROYED");
                 game.UntilShown("GO FOR RUSH ATTACK");
