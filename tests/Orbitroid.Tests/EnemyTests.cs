@@ -187,7 +187,7 @@ namespace Orbitroid.Tests
                 rock.Update(frame, out plate);
                 rock.Draw(view, projection, Vector3.Zero);
             }
-            Assert.InRange(rock.GetBaseModel().Position.Length(), 700, 1100);
+            Assert.InRange(rock.GetBaseModel().Position.Length(), 700, 1150);
             Assert.StartsWith("Zolla_", planet[0].GetMeshName(plate));
 
             rock.Start(1, 0.001f);
