@@ -7,7 +7,7 @@ namespace Orbitroid
     partial class GameplayScreen : GameScreen
     {
         // the most PowerGun shots in flight at once
-        private const int maxPlayerCannon01 = 2;
+        private const int maxPlayerCannon01 = 24;
 
         private const int maxUfosPerFlock = 5;
         private const int maxFlocks = 22;

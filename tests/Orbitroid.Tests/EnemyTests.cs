@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Input;
 using Xunit;
 
 namespace Orbitroid.Tests
@@ -82,6 +83,36 @@ namespace Orbitroid.Tests
             Assert.Equal(1 + 0.008f * 16 * 10, shots[0].Scale, 3);
             Assert.Equal(new Vector3(0, 0, 1900 - 40 * 10), shots[0].Position);
             Assert.Equal(new Vector3(0, 0, 1900 - 40 * 8), shots[1].Position);
+        }
+
+        [Fact]
+        public void PowerupFiresThePrimaryGunAtLeastThreeTimesAsOften()
+        {
+            Chacacter jetboy = GameDriver.Field<Chacacter>(game.Play(), "Player");
+            game.Frames(200);
+            int plain = ShotsWhileQIsHeld(jetboy);
+            jetboy.WeaponPowerup = true;
+            Assert.InRange(ShotsWhileQIsHeld(jetboy), 3 * plain, 1000);
+        }
+
+        /// <summary>Holds Keys.Q for 120 frames and counts the PowerGun shots that leave: a shot is new when its slot was idle or it shrank.</summary>
+        int ShotsWhileQIsHeld(Chacacter jetboy)
+        {
+            BaseModel[] shots = GameDriver.Field<BaseModel[][]>(jetboy, "modelFire")[0];
+            float[] scale = new float[shots.Length];
+            int fired = 0;
+            InputQueue.Enqueue("Keys.Q 120");
+            while (InputQueue.Pending)
+            {
+                game.Game.RunOneFrame();
+                for (int i = 0; i < shots.Length; i++)
+                {
+                    if (shots[i].active && (scale[i] == 0 || shots[i].Scale < scale[i]))
+                        fired++;
+                    scale[i] = shots[i].active ? shots[i].Scale : 0;
+                }
+            }
+            return fired;
         }
 
         [Fact]
