@@ -52,8 +52,11 @@ namespace Orbitroid
                     {
                         meshID1 += 1;
 
-                        c1.Position -= c1.Velocity;
-                        c1.Velocity = -c1.Velocity;
+                        if (meshID1 == 0)
+                        {
+                            c1.Position -= c1.Velocity;
+                            c1.Velocity = -c1.Velocity;
+                        }
                         c1.CollisionDetected = true;
                         c2.CollisionDetected = true;
 
@@ -131,8 +134,11 @@ namespace Orbitroid
                         velocity.Y = -velocity.Y;
                         velocity.Z = -velocity.Z;
 
-                        c1.Position = position;
-                        c1.Velocity = velocity;
+                        if (meshID1 == 0)
+                        {
+                            c1.Position = position;
+                            c1.Velocity = velocity;
+                        }
 
                         c1.CollisionDetected = true;
                         c2.CollisionDetected = true;
@@ -473,6 +479,8 @@ namespace Orbitroid
         {
             vertex1 = vertex2 = vertex3 = Vector3.Zero;
             Matrix invertedMatrix = Matrix.Invert(modelTransform);
+            ray.Position = Vector3.Transform(ray.Position, invertedMatrix);
+            ray.Direction = Vector3.TransformNormal(ray.Direction, invertedMatrix);
 
             for (int i = 0; i < model.Meshes.Count; i++)
             {

@@ -1069,8 +1069,8 @@ namespace Orbitroid
                                     UfosFlockEnemy[15].SetFire(0.6 * 1000, 1000, 80, 20, 1f, 0.009f);
                                     UfosFlockEnemy[15].FireType = eFireEnemyType.Linear;
                                     UfosFlockEnemy[15].FlockDrawMethod = Utils.eDrawMethod.NormalMap;
-                                    UfosFlockEnemy[16].SetNormalMapParam(new Vector4(0.2f, 0.6f, 1f, 1f), new Vector4(0.4f, 0.4f, 0.4f, 1f), 2, 6f);
-                                    UfosFlockEnemy[16].OrbitRay = 1100;
+                                    UfosFlockEnemy[15].SetNormalMapParam(new Vector4(0.2f, 0.6f, 1f, 1f), new Vector4(0.4f, 0.4f, 0.4f, 1f), 2, 6f);
+                                    UfosFlockEnemy[15].OrbitRay = 1100;
 
                                     UfosFlockEnemy[16].SetFire(0.6 * 1000, 1000, 80, 20, 1f, 0.009f);
                                     UfosFlockEnemy[16].FireType = eFireEnemyType.Linear;

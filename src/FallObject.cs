@@ -446,6 +446,7 @@ namespace Orbitroid {
             targetViewfinder.State          = 1;
             mineExplosionAlert.active       = false;
             killed                          = false;
+            cueWhoosh                       = null;
             planetoideMeshHit               = -1;
             planetoideCollisionDetect       = false;
             fallMineFire.Reset();
@@ -549,7 +550,7 @@ namespace Orbitroid {
             if (energy > 0) {
                 energy -= player.FireHitPower;
             }
-            else {
+            if (energy <= 0) {
               energy         = 0;
               model.State         = 4;
               timerExplosion   = TimeSpan.FromMilliseconds(800);
@@ -572,7 +573,7 @@ namespace Orbitroid {
         }
         
         public BaseModel GetTargetViewfinderModel() {
-            return model;
+            return targetViewfinder;
         }
 
         public eFallObjectType GetObjectType() {

@@ -620,6 +620,8 @@ namespace Orbitroid
                             break;
                         case 4:
                             comboState = eComboState.Unload;
+                            Player.InvulnerabilityMilliseconds = 0;
+                            Player.State = ePlayerState.Play;
                             break;
                     }
                     switch (JetboyHugeLight.State)
@@ -686,8 +688,6 @@ namespace Orbitroid
                                 Player.comboCounter = 0;
                             }
                         }
-                        Player.InvulnerabilityMilliseconds = 0;
-                        Player.State = ePlayerState.Play;
                     }
                     break;
                 case eComboState.Ready:

@@ -156,7 +156,7 @@ namespace Orbitroid
                 }
 
                 //punto oltre l'orbita?
-                if (Player.OrbitRay - magnitude <= 0)
+                if (Player.OrbitRay - Vector3.Distance(bsTarget.Center, Player.Position) <= 0)
                 {
                     break;
                 }
@@ -391,7 +391,7 @@ namespace Orbitroid
                     {
                         CoreDetritiTimer_ms = TimeSpan.FromMilliseconds(levelParameters.coreRubbleEvery_ms);
                         //start a new rubble
-                        Vector3 rubbleVelocity = new Vector3(0, ((float)CoreRand.NextDouble() * CoreRand.Next(-1, 1)), 0);
+                        Vector3 rubbleVelocity = new Vector3(0, ((float)CoreRand.NextDouble() * CoreRand.Next(-1, 2)), 0);
                         for (int i = 0; i < coreDetriti.Length; i++)
                         {
                             if (!coreDetriti[i].Active)
@@ -426,7 +426,7 @@ namespace Orbitroid
                         {
                             coreBonusType = 1;
                         }
-                        Vector3 bonusVelocity = new Vector3(0, ((float)CoreRand.NextDouble() * CoreRand.Next(-1, 1)), 0);
+                        Vector3 bonusVelocity = new Vector3(0, ((float)CoreRand.NextDouble() * CoreRand.Next(-1, 2)), 0);
                         for (int i = 0; i < coreBonus.Length; i++)
                         {
                             if (!coreBonus[i].Active)

@@ -337,6 +337,7 @@ namespace Orbitroid
                                     new Vector2(0, 0), boss[boss_index].GetBaseModelPart(model_part).RotationMatrix * Matrix.CreateTranslation(position));
                                 listMessage.Add(msg);
                             }
+                            break;
                         }
                     }
                 }
@@ -352,6 +353,7 @@ namespace Orbitroid
             if (planetoideData.zolleToKill > 0)
             {
                 int min = Planetoide.GetModel().Meshes.Count + 1;
+                int minMesh = -1;
                 for (int i = 0; i < Planetoide.GetModel().Meshes.Count; i++)
                 {
                     if (Planetoide.Meshes[i].Active)
@@ -366,12 +368,13 @@ namespace Orbitroid
                                 if (index < min)
                                 {
                                     min = index;
-                                    return i;
+                                    minMesh = i;
                                 }
                             }
                         }
                     }
                 }
+                return minMesh;
             }
 
             return -1;
@@ -503,8 +506,8 @@ namespace Orbitroid
                     System.Random[] rnd_wormhole_unlock = new System.Random[3];
                     int[] randomValue_wormhole = new int[3];
                     rnd_wormhole_unlock[0] = new System.Random();
-                    rnd_wormhole_unlock[1] = new System.Random();
-                    rnd_wormhole_unlock[2] = new System.Random();
+                    rnd_wormhole_unlock[1] = rnd_wormhole_unlock[0];
+                    rnd_wormhole_unlock[2] = rnd_wormhole_unlock[0];
                     randomValue_wormhole[0] = rnd_wormhole_unlock[0].Next(1, 30000);
                     randomValue_wormhole[1] = rnd_wormhole_unlock[1].Next(1, 31000);
                     randomValue_wormhole[2] = rnd_wormhole_unlock[2].Next(1, 32000);

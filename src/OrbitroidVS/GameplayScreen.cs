@@ -316,6 +316,7 @@ namespace Orbitroid
                     }
                     JetboyHugeBalls.Update();
 
+                    normalMapEffectParam.outAlpha = JetboyHugeBalls.alpha;
                     NormalMap.Draw(JetboyHugeBalls, normalMapEffectParam, out world, graphicsDevice, bsr);
 
                     if (JetboyHugeLight.Active == true)

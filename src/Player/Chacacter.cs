@@ -267,7 +267,7 @@ namespace Orbitroid
 
                     shot.Position += shot.Velocity;
                     shot.Scale += fireScalingFactor * ms;
-                    shot.RotationMatrix = Matrix.CreateRotationZ(shot._rotationZ += fireSpinVel * ms) * RotationMatrix;
+                    shot.RotationMatrix = Matrix.CreateRotationZ(fireSpinVel * ms) * shot.RotationMatrix;
 
                     if (Vector3.Distance(shot.Position, planetTarget) > fireShotMaxDistance)
                     {

@@ -121,6 +121,15 @@ namespace Microsoft.Xna.Framework.Graphics
         }
 
         internal VertexBuffer(byte[] data) { bytes = data; }
+
+        /// <summary>Reads elementCount elements, one every vertexStride bytes from offsetInBytes.</summary>
+        public void GetData<T>(int offsetInBytes, T[] data, int startIndex, int elementCount, int vertexStride) where T : struct
+        {
+            int size = Marshal.SizeOf(typeof(T));
+            Span<byte> target = MemoryMarshal.AsBytes(data.AsSpan(startIndex, elementCount));
+            for (int i = 0; i < elementCount; i++)
+                bytes.AsSpan(offsetInBytes + i * vertexStride, size).CopyTo(target.Slice(i * size));
+        }
     }
 
     public class DynamicVertexBuffer : VertexBuffer
@@ -373,6 +382,8 @@ namespace Microsoft.Xna.Framework.Graphics
 
         public int VertexStride { get; internal set; }
         public int NumVertices { get; internal set; }
+        public int StreamOffset { get; internal set; }
+        public int BaseVertex { get; internal set; }
         public VertexDeclaration VertexDeclaration { get; internal set; }
     }
 

@@ -114,6 +114,12 @@ namespace Microsoft.Xna.Framework
 
         public static void Transform(ref Vector3 v, ref Matrix m, out Vector3 result) { result = Transform(v, m); }
 
+        public static void Transform(Vector3[] sourceArray, ref Matrix matrix, Vector3[] destinationArray)
+        {
+            for (int i = 0; i < sourceArray.Length; i++)
+                destinationArray[i] = Transform(sourceArray[i], matrix);
+        }
+
         public static Vector3 TransformNormal(Vector3 v, Matrix m)
         {
             return new Vector3(v.X * m.M11 + v.Y * m.M21 + v.Z * m.M31,

@@ -151,6 +151,16 @@ namespace Orbitroid.Tests
             for (int i = 0; i < 20; i++)
                 mines.Update(frame, player);
             Assert.False(mines.arrayMineData[1].mine.Active);
+
+            // a mine launched again in its slot warns again
+            Cue firstWarning = mines.arrayMineData[0].cueWarning;
+            for (frames = 0; mines.arrayMineData[0].mine.Active && frames < 300; frames++)
+                mines.Update(frame, player);
+            mines.Drop(new Vector3(0, 0, 1000), Vector3.Up, 10000, 3000, 0.1f);
+            for (frames = 0; (mines.arrayMineData[0].cueWarning == null || mines.arrayMineData[0].cueWarning == firstWarning) && frames < 300; frames++)
+                mines.Update(frame, player);
+            Assert.True(mines.arrayMineData[0].cueWarning.IsPlaying);
+            Assert.NotSame(firstWarning, mines.arrayMineData[0].cueWarning);
         }
 
         [Fact]
@@ -167,10 +177,9 @@ namespace Orbitroid.Tests
             Assert.Equal(40, rubbles.GetEnergy(0));
             Assert.Equal(2, rubbles.GetEnergy(9));
             rubbles.Hit(9, player);
-            rubbles.Hit(9, player);
-            Assert.Equal(0, rubbles.GetEnergy(9));
             Assert.True(rubbles.GetBaseModel(9).Visible);
             rubbles.Hit(9, player);
+            Assert.Equal(0, rubbles.GetEnergy(9));
             Assert.False(rubbles.GetBaseModel(9).Visible);
             Assert.True(rubbles.GetBaseModel(8).Visible);
         }
@@ -221,6 +230,7 @@ namespace Orbitroid.Tests
             Assert.InRange(rock.GetBaseModel().Position.Length(), 700, 1150);
             Assert.StartsWith("Zolla_", planet[0].GetMeshName(plate));
 
+            Assert.Equal("Target_Fall_Object", rock.GetTargetViewfinderModel().GetAssetName());
             rock.Start(1, 0.001f);
             for (int i = 0; i < 4; i++)
                 rock.Hit(player);
@@ -241,16 +251,20 @@ namespace Orbitroid.Tests
             flock.SetFire(1000, 500, 100, 20, 1, 0.01f);
             flock.Start(0, 10000, 100000, 1, new Vector2(0.02f, 0), 1, 0.01f);
 
-            bool fired = false;
-            for (int i = 0; i < 600 && !fired; i++)
+            Func<BaseModel> shotThatHits = () =>
             {
-                flock.Update(frame, player.Position, player);
-                flock.Draw(view, projection, Vector3.Zero);
-                player.Draw(1, view, projection);
-                BaseModel shot = null;
-                fired = flock.FireCollisionTest(player, CollisionType.BoundingSphere, ref shot);
-            }
-            Assert.True(fired);
+                for (int i = 0; i < 600; i++)
+                {
+                    flock.Update(frame, player.Position, player);
+                    flock.Draw(view, projection, Vector3.Zero);
+                    player.Draw(1, view, projection);
+                    BaseModel shot = null;
+                    if (flock.FireCollisionTest(player, CollisionType.BoundingSphere, ref shot))
+                        return shot;
+                }
+                return null;
+            };
+            Assert.NotNull(shotThatHits());
             Assert.True(flock.Active());
             Assert.InRange(flock.GetBaseModel(0).Position.Length(), 950, 1050);
 
@@ -265,6 +279,17 @@ namespace Orbitroid.Tests
             for (int i = 0; i < 200 && flock.Active(); i++)
                 flock.Update(frame, player.Position, player);
             Assert.False(flock.Active());
+
+            // when the shooter is killed, another ufo of the flock fires
+            flock.Start(0, 10000, 100000, 1, new Vector2(0.02f, 0), 1, 0.01f);
+            Assert.NotNull(shotThatHits());
+            int shooter = GameDriver.Field<int>(flock, "UfoShootingIndex");
+            while (!flock.Killed(shooter))
+                flock.UfoHit(shooter, out perfect);
+            foreach (Ufos.UfoData ufo in flock.ufoData)
+                foreach (BaseModel shot in ufo.fire.modelFire)
+                    shot.active = false;
+            Assert.NotNull(shotThatHits());
         }
 
         [Fact]
@@ -317,6 +342,10 @@ namespace Orbitroid.Tests
             new LevelSetup().LevelPhaseSetup(1, eLevelPhase.Attack, flocks);
             Assert.Equal(800, flocks[1].OrbitRay);
             Assert.Equal(eFireEnemyType.Radial, flocks[4].FireType);
+
+            new LevelSetup().LevelPhaseSetup(10, eLevelPhase.Skud, flocks);
+            Assert.Equal(1100, flocks[15].OrbitRay);
+            Assert.Equal(1200, flocks[16].OrbitRay);
         }
     }
 }

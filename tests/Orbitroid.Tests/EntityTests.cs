@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Xunit;
@@ -41,6 +42,12 @@ namespace Orbitroid.Tests
                 model.Position = new Vector3(0, 100, 0);
                 model.Draw(1, view, projection);
                 Assert.Equal(100, model.GetBoundingSphere(0).Center.Y, 3);
+
+                // a bone that turns the mesh turns its whole box
+                model.GetModel().Bones[1].Transform = Matrix.CreateRotationY(MathHelper.PiOver4);
+                BoundingBox turned = new BaseModel(game.Game, game.Game.Content, "Ufo_Shot_01", null, null).GetBoundingBox(0);
+                Assert.Equal(-30 * Math.Sqrt(2), turned.Min.Z, 3);
+                Assert.Equal(30 * Math.Sqrt(2), turned.Max.Z, 3);
             }
         }
 
@@ -74,6 +81,34 @@ namespace Orbitroid.Tests
                 Assert.Null(collisions.RayIntersectsModel(ray, a));
                 Assert.True(collisions.Intersect_BS_BS(c, new BoundingSphere(new Vector3(61, 0, 100), 71)));
                 Assert.False(collisions.Intersect_BS_BS(c, new BoundingSphere(new Vector3(61, 0, 100), 69)));
+
+                Vector3 v1, v2, v3;
+                Matrix moved = Matrix.CreateTranslation(1000, 0, 0);
+                Assert.True(collisions.RayIntersectsModel(c.GetModel(), moved, new Ray(new Vector3(1000, 0, 1000), Vector3.Forward), out v1, out v2, out v3));
+                Assert.InRange(v1.X, 970, 1030);
+                Assert.False(collisions.RayIntersectsModel(c.GetModel(), moved, new Ray(new Vector3(0, 0, 1000), Vector3.Forward), out v1, out v2, out v3));
+            }
+        }
+
+        [Fact]
+        public void ResponseStepsBackAndTurnsOnceHoweverManyMeshesTouch()
+        {
+            using (GameDriver game = new GameDriver())
+            {
+                game.Frames(1);
+                Collisions collisions = new Collisions();
+                BaseModel shot = Shot(game, Vector3.Zero);
+                foreach (Func<BaseModel, BaseModel, bool> response in new Func<BaseModel, BaseModel, bool>[] { collisions.CheckAndResponse, collisions.CheckAndResponseFloorBS_BB })
+                {
+                    BaseModel balls = new BaseModel(game.Game, game.Game.Content, "Jetboy_huge_balls", null, null);
+                    balls.BoundingSphereRadiusAdjust = 3.5f;
+                    balls.Draw(1, view, projection);
+                    balls.Velocity = new Vector3(0, 0, 5);
+                    Assert.True(response(balls, shot));
+                    Assert.Equal(new[] { 0, 1 }, new[] { shot.CollisionMeshIndex[0], shot.CollisionMeshIndex[1] });
+                    Assert.Equal(new Vector3(0, 0, -5), balls.Position);
+                    Assert.Equal(new Vector3(0, 0, -5), balls.Velocity);
+                }
             }
         }
     }
@@ -117,6 +152,30 @@ namespace Orbitroid.Tests
                 Assert.Equal(0, hit.Position.X, 3);
                 Assert.Equal((int)eEntityState.NOT_ACTIVE, hit.State);
                 Assert.InRange(frames, 45, 50);
+            }
+        }
+
+        [Fact]
+        public void TimedShotFiresUnlessAnObstacleStandsBeforeTheTarget()
+        {
+            using (GameDriver game = new GameDriver())
+            {
+                game.Frames(1);
+                BaseModel target = new BaseModel(game.Game, game.Game.Content, "Ufo_Shot_01", null, null);
+                target.Position = new Vector3(0, 0, 1000);
+                BaseModel obstacle = new BaseModel(game.Game, game.Game.Content, "Ufo_Shot_01", null, null);
+                FireEnemy fire = Fire(game, target);
+                fire.ActivationDuration = 1000;
+                GameTime frame = new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(16));
+                foreach (float z in new[] { 500f, 1500f })
+                {
+                    obstacle.Position = new Vector3(0, 0, z);
+                    obstacle.Draw(1, view, projection);
+                    fire.UpdateTimedShot(frame, new List<BaseModel> { obstacle });
+                    fire.FireTimer = TimeSpan.FromMilliseconds(-1);
+                    fire.UpdateFire(frame);
+                    Assert.Equal(z > 1000 ? 1 : 0, fire.GetShotsActive());
+                }
             }
         }
 

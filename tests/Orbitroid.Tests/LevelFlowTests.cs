@@ -62,9 +62,12 @@ namespace Orbitroid.Tests
 
                 game.UntilShown("TARGET", 100);
                 BaseModel planet = F<BaseModel>(gameplay, "Planetoide");
+                planet.Meshes[1].Name = "Zolla_26";
+                planet.Meshes[25].Name = "Zolla_02";
                 Vector3 first = GameDriver.ZollaTarget(gameplay).Value;
                 game.FireUntil(player, () => GameDriver.ZollaTarget(gameplay), () => player.comboCounter == 1);
                 Assert.NotEqual(first, GameDriver.ZollaTarget(gameplay));
+                Assert.Equal(planet.GetBoundingSphere(25).Center, GameDriver.ZollaTarget(gameplay));
                 Assert.True(player.Score > 0);
 
                 game.FireUntil(player, () => GameDriver.ZollaTarget(gameplay), () => game.Shows("PLANETOIDE MANTLE DESTROYED"), 20000);

@@ -118,6 +118,33 @@ namespace Orbitroid.Tests
         }
 
         [Fact]
+        public void GigaBombHitsTheBossOnce()
+        {
+            using (GameDriver game = new GameDriver())
+            {
+                GameplayScreen gameplay = game.Play();
+                Chacacter player = F<Chacacter>(gameplay, "Player");
+                object parameters = F<object>(gameplay, "levelParameters");
+                parameters.GetType().GetField("bossIndex").SetValue(parameters, 0);
+                GameDriver.SetField(gameplay, "levelParameters", parameters);
+                Boss boss = F<Boss[]>(gameplay, "boss")[0];
+                boss.parameters.weaksPointEnergy = 1000;
+                boss.Start();
+                BaseModel weakPoints = boss.GetBaseModelPart(2);
+                weakPoints.Draw(1, Matrix.Identity, Matrix.Identity);
+                BaseModel bomb = F<BaseModel>(gameplay, "JetboyBomb");
+                bomb.Active = true;
+                bomb.Position = weakPoints.GetBoundingSphere(0).Center;
+                bomb.BoundingSphereRadiusAdjust = 1000;
+                bomb.Draw(1, Matrix.Identity, Matrix.Identity);
+
+                typeof(GameplayScreen).GetMethod("JetboyBombCheckCollisionAndDestroy", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(gameplay, null);
+                int count = weakPoints.GetModel().Meshes.Count;
+                Assert.Equal(count * 1000 - player.FireHitPower * 50, Enumerable.Range(0, count).Sum(i => boss.part[2].meshData[i].energy));
+            }
+        }
+
+        [Fact]
         public void ComboTurnsJetboyHugeForItsTimeThenBack()
         {
             using (GameDriver game = new GameDriver())

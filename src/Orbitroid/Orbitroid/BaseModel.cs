@@ -537,7 +537,7 @@ namespace Orbitroid
                     // vertexData now is a huge array of all the mesh's bytes
                     if (vertexData.Length > 0)
                     {
-                        mesh.VertexBuffer.GetData(vertexData);
+                        mesh.VertexBuffer.GetData(meshPart.StreamOffset + meshPart.BaseVertex * stride, vertexData, 0, vertexData.Length, 1);
 
                         // Loop through byte array getting the three floats that make up each vertice
                         for (int i = 0; i < vertexData.Length; )
@@ -563,8 +563,9 @@ namespace Orbitroid
                 Matrix transform = boneTransforms[mesh.ParentBone.Index];
                 BoundingBox mBB = new BoundingBox(_min, _max);
 
-                mBB.Max = Vector3.Transform(mBB.Max, transform);
-                mBB.Min = Vector3.Transform(mBB.Min, transform);
+                Vector3[] corners = mBB.GetCorners();
+                Vector3.Transform(corners, ref transform, corners);
+                mBB = BoundingBox.CreateFromPoints(corners);
 
                 _boundingbox[j] = mBB;
                 _boundingbox_absolute[j] = mBB;
@@ -603,7 +604,7 @@ namespace Orbitroid
                         _rotation_matrix * Matrix.CreateScale(_scale) *
                         Matrix.CreateTranslation(_position);
 
-                    if (_mesh[i].Velocity.Length() > 0)
+                    if (_mesh[i].Position.Length() > 0)
                     {
                         w *= Matrix.CreateTranslation(_mesh[i].Position);
                     }
@@ -701,7 +702,7 @@ namespace Orbitroid
             Matrix w = transforms[mesh.ParentBone.Index] * _rotation_matrix * Matrix.CreateScale(_scale) *
             Matrix.CreateTranslation(_position);
 
-            if (_mesh[mesh_index].Velocity.Length() > 0)
+            if (_mesh[mesh_index].Position.Length() > 0)
             {
                 w *= Matrix.CreateTranslation(_mesh[mesh_index].Position);
             }

@@ -269,7 +269,7 @@ namespace Orbitroid
                         PlanetoideCore.State = 0;
                 }
                 NormalMap.Draw(PlanetoideCore, nmep, out planetoideData.world, graphicsDevice, bsr);
-                particlesFireMed.AddParticle(PlanetoideCore.Position, new Vector3((float)rnd.NextDouble() * rnd.Next(-1, 1), (float)rnd.NextDouble() * rnd.Next(-1, 1), (float)rnd.NextDouble() * rnd.Next(-1, 1)), Matrix.CreateFromYawPitchRoll((float)rnd.NextDouble() * rnd.Next(-1, 1), (float)rnd.NextDouble() * rnd.Next(-1, 1), (float)rnd.NextDouble() * rnd.Next(-1, 1)));
+                particlesFireMed.AddParticle(PlanetoideCore.Position, new Vector3((float)rnd.NextDouble() * rnd.Next(-1, 2), (float)rnd.NextDouble() * rnd.Next(-1, 2), (float)rnd.NextDouble() * rnd.Next(-1, 2)), Matrix.CreateFromYawPitchRoll((float)rnd.NextDouble() * rnd.Next(-1, 2), (float)rnd.NextDouble() * rnd.Next(-1, 2), (float)rnd.NextDouble() * rnd.Next(-1, 2)));
             }
 
             if (CoreLight.Visible)

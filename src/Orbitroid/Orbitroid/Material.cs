@@ -48,7 +48,7 @@ namespace Orbitroid
 
         public EffectParameter GetParameter(string name)
         {
-            return listParameters.Find(p => p.Name == name);
+            return listParameters.Find(p => p != null && p.Name == name);
         }
 
         public void SetTechnique(int index)

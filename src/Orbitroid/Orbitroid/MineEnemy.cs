@@ -194,6 +194,7 @@ namespace Orbitroid
                         arrayMineData[i].mine.State = 0; //-> Launch
                         arrayMineData[i].mine.Scale = 1;
                         arrayMineData[i].mine.alpha = 1;
+                        arrayMineData[i].cueWarning = null;
 
                         arrayMineData[i].explosion.visible = false;
                         arrayMineData[i].explosion.active = false;
@@ -381,6 +382,8 @@ namespace Orbitroid
                 arrayMineData[index].warning.active = false;
                 arrayMineData[index].warning.visible = false;
                 arrayMineData[index].explosion.timer = TimeSpan.FromMilliseconds(200);
+                if (arrayMineData[index].cueWarning != null)
+                    arrayMineData[index].cueWarning.Stop(AudioStopOptions.Immediate);
                 soundBank.PlayCue("Mina_Explosion_Shot");
             }
         }

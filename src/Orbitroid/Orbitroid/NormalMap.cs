@@ -1,3 +1,4 @@
+using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
@@ -28,9 +29,10 @@ namespace Orbitroid
         public static void Draw(BaseModel m, NormalMapEffectParam p, out Matrix world, GraphicsDevice gd, BoundingSphereRenderer bsr)
         {
             world = Matrix.Identity;
+            float meshAlpha = m.Meshes.Min(mesh => mesh.Alpha);
 
             if (m.Visible)
-                BeginAlpha(p, gd);
+                BeginAlpha(p, gd, meshAlpha);
 
             for (int i = 0; i < m.GetModel().Meshes.Count; i++)
             {
@@ -41,7 +43,7 @@ namespace Orbitroid
             }
 
             if (m.Visible)
-                EndAlpha(p, gd);
+                EndAlpha(p, gd, meshAlpha);
         }
 
         public static void DrawMesh(BaseModel m, int mesh_index, NormalMapEffectParam p, out Matrix world, BoundingSphereRenderer bsr)
@@ -49,9 +51,9 @@ namespace Orbitroid
             world = MeshWorld(m, mesh_index);
 
             GraphicsDevice gd = m.GetModel().Meshes[mesh_index].Effects[0].GraphicsDevice;
-            BeginAlpha(p, gd);
+            BeginAlpha(p, gd, m.Meshes[mesh_index].Alpha);
             DrawMesh(m, mesh_index, p, world);
-            EndAlpha(p, gd);
+            EndAlpha(p, gd, m.Meshes[mesh_index].Alpha);
         }
 
         /// <summary>
@@ -63,7 +65,7 @@ namespace Orbitroid
                        m.RotationMatrix * Matrix.CreateScale(m.Scale) *
                        Matrix.CreateTranslation(m.Position);
 
-            if (m.Meshes[i].Velocity.Length() > 0)
+            if (m.Meshes[i].Position.Length() > 0)
             {
                 w *= Matrix.CreateTranslation(m.Meshes[i].Position);
             }
@@ -98,9 +100,9 @@ namespace Orbitroid
             mesh.Draw();
         }
 
-        static void BeginAlpha(NormalMapEffectParam p, GraphicsDevice gd)
+        static void BeginAlpha(NormalMapEffectParam p, GraphicsDevice gd, float meshAlpha)
         {
-            if (p.outAlpha < 1)
+            if (p.outAlpha * meshAlpha < 1)
             {
                 gd.RenderState.AlphaBlendEnable = true;
                 gd.RenderState.SourceBlend = Blend.SourceAlpha;
@@ -108,9 +110,9 @@ namespace Orbitroid
             }
         }
 
-        static void EndAlpha(NormalMapEffectParam p, GraphicsDevice gd)
+        static void EndAlpha(NormalMapEffectParam p, GraphicsDevice gd, float meshAlpha)
         {
-            if (p.outAlpha < 1)
+            if (p.outAlpha * meshAlpha < 1)
             {
                 gd.RenderState.AlphaBlendEnable = false;
                 gd.RenderState.SourceBlend = Blend.One;

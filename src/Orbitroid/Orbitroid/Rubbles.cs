@@ -343,7 +343,7 @@ namespace Orbitroid
                 {
                     rubbleData[index].energy -= player.FireHitPower;
                 }
-                else
+                if (rubbleData[index].energy <= 0)
                 {
                     rubbleData[index].energy = 0;
                     rubbleData[index].model.Active = false;

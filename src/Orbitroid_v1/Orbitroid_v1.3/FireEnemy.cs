@@ -329,7 +329,7 @@ namespace Orbitroid
                         for (int j = 0; j < object_obstacles[i].GetModel().Meshes.Count; j++)
                         {
 
-                            if (LOSRay.Intersects(object_obstacles[i].GetBoundingSphere(j)) != null)
+                            if (LOSRay.Intersects(object_obstacles[i].GetBoundingSphere(j)) < Vector3.Distance(launcherPosition, target.Position))
                             {
                                 no_collides = true;
                                 break;

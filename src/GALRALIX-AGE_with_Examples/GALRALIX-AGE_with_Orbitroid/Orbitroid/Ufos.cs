@@ -688,6 +688,13 @@ namespace Orbitroid
                 {
                     ufoData[i].fire.Reset();
                 }
+
+                // A shooter that is killed or leaves hands the fire on to the next ufo
+                if ((i == UfoShootingIndex) && (ufoData[i].killed || ufoData[i].baseModel.State > 2))
+                {
+                    if (UfoShootingIndex < maxUfos - 1) UfoShootingIndex++;
+                    else UfoShootingIndex = 0;
+                }
             }
 
             if (flockFirstKill != TimeSpan.Zero)
