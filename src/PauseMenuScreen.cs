@@ -3,7 +3,7 @@ using Microsoft.Xna.Framework;
 
 namespace Orbitroid {
     class PauseMenuScreen : MenuScreen {
-        private float time;
+        private bool fadingOut;
 
         public PauseMenuScreen() : base("PAUSED") {
             IsPopup = true;
@@ -36,6 +36,12 @@ namespace Orbitroid {
                 ScreenManager.music.paused = false;
                 ScreenManager.music.cue.Resume();
             }
+            if (fadingOut) {
+                AudioCategory audioCategory = ScreenManager.AudioObjects.audioEngine.GetCategory("Default");
+                audioCategory.SetVolume(0);
+                audioCategory.Stop(AudioStopOptions.Immediate);
+                audioCategory.SetVolume(1.0f);
+            }
         }
 
         void QuitGameMenuEntrySelected(object sender, PlayerIndexEventArgs e) {
@@ -51,20 +57,14 @@ namespace Orbitroid {
             }
         }
 
+        // The sounds fade out while the menu closes, and stop once it is gone
         private void AudioFadeOut(object sender, PlayerIndexEventArgs e) {
-            AudioCategory audioCategory = ScreenManager.AudioObjects.audioEngine.GetCategory("Default");
-            float volume = 1.0f;
-            while(volume > 0) {
-                audioCategory.SetVolume(volume);
-                volume -= time*0.000001f;
-            }
-            audioCategory.SetVolume(0);
-            audioCategory.Stop(AudioStopOptions.Immediate);
-            audioCategory.SetVolume(1.0f);
+            fadingOut = true;
         }
 
         public override void Draw(GameTime gameTime) {
-            time = (float)gameTime.ElapsedGameTime.TotalMilliseconds;
+            if (fadingOut)
+                ScreenManager.AudioObjects.audioEngine.GetCategory("Default").SetVolume(1 - TransitionPosition);
 
             ScreenManager.FadeBackBufferToBlack(TransitionAlpha*2/3);
             

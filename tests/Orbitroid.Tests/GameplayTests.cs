@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Xunit;
@@ -80,8 +81,11 @@ namespace Orbitroid.Tests
                 game.Type("Buttons.Start");
                 Assert.Contains("QUIT GAME #FFFFFF", game.Screen);
                 game.Type("Keys.Down");
-                game.Type("Keys.Enter");
+                game.Type("Keys.Enter", 10);
+                Dictionary<string, float> volumes = GameDriver.Field<Dictionary<string, float>>(game.ScreenManager.AudioObjects.audioEngine, "volumes");
+                Assert.InRange(volumes["Default"], 0.1f, 0.9f);
                 game.Until("PLAY GAME #FFFF00");
+                Assert.Equal(1, volumes["Default"]);
             }
         }
     }

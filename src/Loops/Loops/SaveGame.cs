@@ -76,7 +76,7 @@ namespace Orbitroid
 
                 string filePath = System.IO.Path.Combine(filename, saveGameFilname);
 
-                System.IO.FileStream stream;
+                System.IO.FileStream stream = null;
 
                 System.IO.BinaryWriter writer;
                 // Open the file, creating it if necessary
@@ -100,7 +100,9 @@ namespace Orbitroid
                 }
                 catch
                 {
-                    Init();
+                    if (stream != null)
+                        stream.Close();
+                    dataSaved = false;
 
                     device = null;
                 }
@@ -172,11 +174,12 @@ namespace Orbitroid
                 return;
             }
 
+            System.IO.FileStream stream = null;
             try
             {
 
                 // Open the file.
-                System.IO.FileStream stream = System.IO.File.Open(filePath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
+                stream = System.IO.File.Open(filePath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
 
                 // Read the data from the file. Copy to a new BinaryReader.
                 System.IO.BinaryReader reader = new System.IO.BinaryReader(stream);
@@ -195,6 +198,8 @@ namespace Orbitroid
             }
             catch
             {
+                if (stream != null)
+                    stream.Close();
                 Init();
 
                 device = null;

@@ -45,6 +45,7 @@ namespace Orbitroid
 
         public override void UnloadContent()
         {
+            spriteBatch.Dispose();
             content.Unload();
         }
 
