@@ -31,10 +31,10 @@ namespace Orbitroid.Tests
             return model;
         }
 
-        static void SetTimer(GameplayScreen gameplay, TimeSpan time)
+        static void SetLevelParameter(GameplayScreen gameplay, string name, object value)
         {
             object parameters = F<object>(gameplay, "levelParameters");
-            parameters.GetType().GetField("Timer").SetValue(parameters, time);
+            parameters.GetType().GetField(name).SetValue(parameters, value);
             GameDriver.SetField(gameplay, "levelParameters", parameters);
         }
 
@@ -73,7 +73,7 @@ namespace Orbitroid.Tests
                 game.Frames(2);
                 Assert.Equal(2, game.Screen.Count(l => l == "000000000007000 #E1C832"));
 
-                SetTimer(gameplay, TimeSpan.FromSeconds(1));
+                SetLevelParameter(gameplay, "Timer", TimeSpan.FromSeconds(1));
                 game.UntilShown("CONTINUE", 200);
                 Assert.Equal(0, player.Life);
                 game.Type("Keys.E");
@@ -85,7 +85,7 @@ namespace Orbitroid.Tests
 
                 game.Frames(400);
                 player.Continue = 0;
-                SetTimer(gameplay, TimeSpan.FromSeconds(1));
+                SetLevelParameter(gameplay, "Timer", TimeSpan.FromSeconds(1));
                 game.UntilShown("GAME OVER", 2000);
                 game.UntilShown("PLAY GAME", 2000);
             }
@@ -124,9 +124,7 @@ namespace Orbitroid.Tests
             {
                 GameplayScreen gameplay = game.Play();
                 Chacacter player = F<Chacacter>(gameplay, "Player");
-                object parameters = F<object>(gameplay, "levelParameters");
-                parameters.GetType().GetField("bossIndex").SetValue(parameters, 0);
-                GameDriver.SetField(gameplay, "levelParameters", parameters);
+                SetLevelParameter(gameplay, "bossIndex", 0);
                 Boss boss = F<Boss[]>(gameplay, "boss")[0];
                 boss.parameters.weaksPointEnergy = 1000;
                 boss.Start();
