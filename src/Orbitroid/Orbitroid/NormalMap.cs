@@ -29,10 +29,10 @@ namespace Orbitroid
         public static void Draw(BaseModel m, NormalMapEffectParam p, out Matrix world, GraphicsDevice gd, BoundingSphereRenderer bsr)
         {
             world = Matrix.Identity;
-            float meshAlpha = m.Meshes.Min(mesh => mesh.Alpha);
+            float alpha = p.outAlpha * m.Meshes.Min(mesh => mesh.Alpha);
 
             if (m.Visible)
-                BeginAlpha(p, gd, meshAlpha);
+                BeginAlpha(alpha, gd);
 
             for (int i = 0; i < m.GetModel().Meshes.Count; i++)
             {
@@ -43,7 +43,7 @@ namespace Orbitroid
             }
 
             if (m.Visible)
-                EndAlpha(p, gd, meshAlpha);
+                EndAlpha(alpha, gd);
         }
 
         public static void DrawMesh(BaseModel m, int mesh_index, NormalMapEffectParam p, out Matrix world, BoundingSphereRenderer bsr)
@@ -51,9 +51,10 @@ namespace Orbitroid
             world = MeshWorld(m, mesh_index);
 
             GraphicsDevice gd = m.GetModel().Meshes[mesh_index].Effects[0].GraphicsDevice;
-            BeginAlpha(p, gd, m.Meshes[mesh_index].Alpha);
+            float alpha = p.outAlpha * m.Meshes[mesh_index].Alpha;
+            BeginAlpha(alpha, gd);
             DrawMesh(m, mesh_index, p, world);
-            EndAlpha(p, gd, m.Meshes[mesh_index].Alpha);
+            EndAlpha(alpha, gd);
         }
 
         /// <summary>
@@ -100,9 +101,9 @@ namespace Orbitroid
             mesh.Draw();
         }
 
-        static void BeginAlpha(NormalMapEffectParam p, GraphicsDevice gd, float meshAlpha)
+        static void BeginAlpha(float alpha, GraphicsDevice gd)
         {
-            if (p.outAlpha * meshAlpha < 1)
+            if (alpha < 1)
             {
                 gd.RenderState.AlphaBlendEnable = true;
                 gd.RenderState.SourceBlend = Blend.SourceAlpha;
@@ -110,9 +111,9 @@ namespace Orbitroid
             }
         }
 
-        static void EndAlpha(NormalMapEffectParam p, GraphicsDevice gd, float meshAlpha)
+        static void EndAlpha(float alpha, GraphicsDevice gd)
         {
-            if (p.outAlpha * meshAlpha < 1)
+            if (alpha < 1)
             {
                 gd.RenderState.AlphaBlendEnable = false;
                 gd.RenderState.SourceBlend = Blend.One;
