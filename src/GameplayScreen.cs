@@ -1,700 +1,628 @@
-#region Using Statements
 using System;
-using System.Threading;
+using System.Collections.Generic;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Storage;
-#endregion
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Audio;
 
 namespace Orbitroid
 {
-    internal partial class GameplayScreen : GameScreen
+    // ********************************************************************
+	partial class GameplayScreen : GameScreen
     {
-        public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
+        #region Movement
+        private const float PlayerOrbit_Far = 1900f;
+        private const float PlayerOrbit_Near = 2240f;
+        private const float PlayerMoveVelMin = 0.05f;
+        private const float PlayerMoveVelMax = 0.2f;
+        private float PlayerMoveVelFactor = PlayerMoveVelMin;
+        #endregion
+
+        #region Game Parameters
+        private const double PlayerMsBlink = 300;
+        private const double collisionAlertBlinkInterval = 350;
+        private const double playerCollisionAlertMinDinstance = 1000;
+        private double PlayerFireFreq = 20;
+        #endregion
+
+        #region Sequencer Variables
+        private const double endLevelPause_ms = 6000;
+        private const double gameOverPause_ms = 5000;
+        #endregion
+
+        #region Constants
+        private const string prefixMeshNameZollaDestructible = "Zolla_";
+        private const int PlayerBonusTimeForExtraTime = 5; // sec. For each bonus
+        #endregion
+
+        #region File Loading manager
+        private ContentManager Content;
+        #endregion
+
+        #region Graphics
+        private Game mainGame;
+        private GraphicsDevice graphicsDevice;
+        private AudioObjects audio;
+        private Cue[] cueSound;
+        private SpriteBatch spriteBatch;
+        private SpriteFont fontSmall;
+        private SpriteFont fontMed;
+        private SpriteFont fontCalibriSmall;
+        private SpriteFont fontCalibriMed;
+        private SpriteFont fontCalibriBig;
+
+        private Camera Camera;
+        public BoundingSphereRenderer bsr;
+        public BoundingBoxRenderer bbr;
+        #endregion
+
+        #region Collision
+        private const float PlayerMinDistanceMinaToDie = 900;
+
+        private Collisions Collision;
+
+        #endregion
+
+        #region Player Stuff
+        private Chacacter Player;
+        private double PlayerInvulnerability_msec;
+        private TimeSpan PlayerBlink;
+        private TimeSpan PlayerKilledPause;
+        private TimeSpan timerPlayerJetUpdate;  // animate player jet
+        private bool PlayerIncomingSequenceActive;
+
+        // Jetboy Player Feedback constants
+        //-----------------------------------------------------------
+        private const float cameraDistance_Near = 2800f;
+        private const float cameraDistance_Far = 3800f;
+        //-----------------------------------------------------------
+
+        // Jetboy Player Feedback data
+        //-----------------------------------------------------------
+        private BaseModel JetboyHugeBalls;
+        private BaseModel JetboyHugeLight;
+        private BaseModel JetboyCollisionAlert;
+        private BaseModel JetboyBomb;
+        private BaseModel JetboyJet;
+        private BaseModel JetboyHugeJet;
+        private int jetboyHugeTransformState;
+        private float cameraOffsetRotationX;
+        private float cameraOffsetRotationY;
+        private bool cameraUpdateDistance;
+        //-----------------------------------------------------------
+
+        #endregion
+
+        #region Planetoide Core
+        private BaseModel Planetoide;
+        private BaseModel PlanetoideMantle;
+        private BaseModel PlanetoideCore;
+        private BaseModel Skud;
+        private BaseModel SkudUnlock;
+        private BaseModel SkudState;
+        private BaseModel Barriera;
+        private BaseModel[] BarrieraFeedback;
+        private NormalMapEffectParam barrieraNmep;
+
+        private TimeSpan CoreDetritiTimer_ms;
+        private TimeSpan CoreBonusTimer_ms;
+        private float planetoideCoreEnergy;
+        private Bonus[] coreBonus;
+        private Rubbles[] coreDetriti;
+        private Random CoreRand = new Random();
+        private BaseModel CoreLight;
+        
+        // Planetoide core target data
+        // -------------------------------------------------------
+        private BaseModel Target;
+        private const int SkudHitsForBonus = 10;
+        private int skudHitCounter;
+
+        private int skudCellSequenceCounter;
+        private int skudCellSequenceNum;
+        private SkudMeshData[] skudMeshData;
+        // ------------------------------------------------------
+        #endregion
+
+        #region MantleMeshData
+
+        private TimeSpan timerMantleExplosion;
+        private float MantleShininess;
+        #endregion
+
+        #region Sky Box
+        private BaseModel SkyBox_LayerA;
+        private BaseModel SkyBox_LayerB;
+
+        private float SkyBoxA_rot;
+        private const float SkyBoxA_rotVel = 0.00001f;
+        private float SkyBoxB_rot;
+        private const float SkyBoxB_rotVel = 0.000026f;
+
+        private Vector3 lightPosition = new Vector3(0,1500,0);
+        private Vector3 skud_state_glow_color;
+
+        #endregion
+
+        #region MonkaKiller
+        private struct SatelliteData
         {
-            base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
-
-            if (loadingContent)
-                return;
-            if (disposed)
-                return;
-
-            if (!IsActive)
-            {
-                for (int i = 0; i < UfosFlockEnemy.Length; i++)
-                {
-                    if (UfosFlockEnemy[i].Active())
-                    {
-                        UfosFlockEnemy[i].SoundBackgroundFadeOff(gameTime, 0.0003f);
-                    }
-                }
-                ResetVibration(ScreenManager.playerIndex);
-                return;
-            }
-            float ms = (float)gameTime.ElapsedGameTime.TotalMilliseconds;
-
-            UpdatePlayer(gameTime);
-
-            Planetoide.RotationMatrix = Matrix.CreateRotationX(MathHelper.ToRadians(planetoideData.rot.X += ms * planetoideData.rotVel.X)) *
-                                                   Matrix.CreateRotationY(MathHelper.ToRadians(planetoideData.rot.Y += ms * planetoideData.rotVel.Y)) *
-                                                   Matrix.CreateRotationZ(MathHelper.ToRadians(planetoideData.rot.Z += ms * planetoideData.rotVel.Z));
-
-            if (levelPhase == eLevelPhase.Skud || levelPhase == eLevelPhase.Attack)
-                UpdatePlanetoide(gameTime);
-            PlanetoideMantle.RotationMatrix = Planetoide.RotationMatrix;
-            PlanetoideMantle.Update();
-
-            UpdatePlanetoideCore(gameTime);
-
-            for (int i = 0; i < planetoideDetriti.Length; i++)
-            {
-                planetoideDetriti[i].Update(gameTime);
-                if (planetoideDetriti[i].Active)
-                    for (int j = 0; j < planetoideDetriti[i].GetNumRubbles(); j++)
-                    {
-                        if (planetoideDetriti[i].GetBaseModel(j) != null && planetoideDetriti[i].GetTimerExplosion(j) > TimeSpan.Zero)
-                        {
-                            particlesExplosionMed2.AddParticle(planetoideDetriti[i].GetBaseModel(j).Position, new Vector3(0f, 0f, 0f), planetoideDetriti[i].GetBaseModel(j).RotationMatrix);
-                            for (int k = 0; k < 2; k++)
-                                particlesPoint03.AddParticle(planetoideDetriti[i].GetBaseModel(j).Position, new Vector3(0f, 0f, 0f), planetoideDetriti[i].GetBaseModel(j).RotationMatrix);
-                        }
-                    }
-            }
-
-            Camera.RotationMatrix = Matrix.CreateRotationX(MathHelper.ToRadians(cameraOffsetRotationX)) *
-                                    Matrix.CreateRotationY(MathHelper.ToRadians(cameraOffsetRotationY)) *
-                                    Player.RotationMatrix;
-            Camera.TargetObject = Player;
-            if (levelPhase != eLevelPhase.Skud && cameraUpdateDistance)
-                UpdateCameraDistance(gameTime);
-
-            UpdateSkud(gameTime);
-
-            UpdateSatellites(gameTime);
-
-            if (Jumpgate.Active)
-            {
-                Jumpgate.Update();
-                Jumpgate.RotationMatrix = Matrix.CreateRotationZ(Jumpgate._rotationZ += ms * Jumpgate._velocity_rotation.Z) *
-                                          Matrix.CreateRotationX(Jumpgate._rotationX += ms * Jumpgate._velocity_rotation.X);
-            }
-
-            switch (Jumpgate.State)
-            {
-                case 0:
-                    break;
-                case 1:
-                    Jumpgate.Active = true;
-                    Jumpgate.Visible = true;
-                    Jumpgate.State++;
-                    break;
-                case 2:
-                    Jumpgate.alpha = MathHelper.Lerp(Jumpgate.alpha, 1f, ms / 800);
-                    if (Math.Round(Jumpgate.alpha, 1) == 1 && endLevelState >= 2 && Player.OrbitRay <= 0)
-                    {
-                        Jumpgate.State++;
-                    }
-                    break;
-                case 3:
-                    Jumpgate.alpha = MathHelper.Lerp(Jumpgate.alpha, 0f, ms / 600);
-                    Jumpgate.Scale = MathHelper.Lerp(Jumpgate.Scale, 0.01f, ms / 500);
-                    if (Jumpgate.alpha < 0.3f && JumpgateLight.State == 0)
-                    {
-                        JumpgateLight.State = 1;
-                    }
-                    if (Math.Round(Jumpgate.alpha, 1) == 0)
-                    {
-                        Jumpgate.State++;
-                    }
-                    break;
-                case 4:
-                    Jumpgate.Active = false;
-                    Jumpgate.Visible = false;
-                    break;
-            }
-            if (endLevelState >= 2)
-            {
-                if (Jumpgate.Active)
-                {
-                    Jumpgate._velocity_rotation += new Vector3(ms * 0.0000004f, 0f, ms * 0.000003f);
-                }
-
-                JumpgateLight.RotationMatrix = Player.RotationMatrix;
-                switch (JumpgateLight.State)
-                {
-                    case 0:
-                        break;
-                    case 1:
-                        JumpgateLight.Active = true;
-                        JumpgateLight.Visible = true;
-                        JumpgateLight.State++;
-                        break;
-                    case 2:
-                        JumpgateLight.alpha = MathHelper.Lerp(JumpgateLight.alpha, 1f, ms / 100);
-                        JumpgateLight.Scale = MathHelper.Lerp(JumpgateLight.Scale, 7, ms / 250);
-                        if (JumpgateLight.Scale > 6)
-                        {
-                            JumpgateLight.State++;
-                        }
-                        break;
-                    case 3:
-                        JumpgateLight.alpha = MathHelper.Lerp(JumpgateLight.alpha, 0f, ms / 500);
-                        break;
-                }
-            }
-
-            if (levelPhase == eLevelPhase.Boss && levelParameters.bossIndex != -1)
-            {
-                boss[levelParameters.bossIndex].Update(gameTime);
-                for (int part = 0; part < boss[levelParameters.bossIndex].GetParts(); part++)
-                {
-                    if (boss[levelParameters.bossIndex].GetBaseModelPart(part) != null)
-                    {
-                        for (int mesh = 0; mesh < boss[levelParameters.bossIndex].GetBaseModelPart(part).GetModel().Meshes.Count; mesh++)
-                        {
-                            Vector3 ptemp;
-                            Matrix rottemp;
-                            if (boss[levelParameters.bossIndex].GetTimerExplosionForMesh(part, mesh, out ptemp, out rottemp, gameTime) > TimeSpan.Zero)
-                            {
-                                particlesExplosionLarge.AddParticle(ptemp, new Vector3(0f, 0f, 0f), rottemp);
-                                for (int p = 0; p < 2; p++)
-                                    particlesPoint04.AddParticle(ptemp, new Vector3(0f, 0f, 0f), rottemp);
-                            }
-                        }
-                    }
-                }
-                if (boss[levelParameters.bossIndex].GetTimerExplosionFinal() > TimeSpan.Zero)
-                {
-                    particlesExplosionLarge.AddParticle(boss[levelParameters.bossIndex].GetBaseModelPart(0).Position, new Vector3(0f, 0f, 0f), boss[levelParameters.bossIndex].GetBaseModelPart(0).RotationMatrix);
-                    for (int i2 = 0; i2 < 2; i2++)
-                    {
-                        particlesPoint05.AddParticle(boss[levelParameters.bossIndex].GetBaseModelPart(0).Position, new Vector3((float)rnd.NextDouble(), (float)rnd.NextDouble(), (float)rnd.NextDouble()), Matrix.CreateFromYawPitchRoll((float)rnd.NextDouble(), (float)rnd.NextDouble(), (float)rnd.NextDouble()));
-                    }
-                    if (BossLight.State == 0)
-                    {
-                        BossLight.State = 1;
-                    }
-                }
-                if (boss[levelParameters.bossIndex].killed && !PlayerIncomingSequenceActive)
-                {
-                    Player.InvulnerabilityMilliseconds = Int32.MaxValue;
-                    Player.State = ePlayerState.InvulnerabilityNoBlink;
-                }
-                switch (levelSubPhase)
-                {
-                    case 0:
-                        if (!boss[levelParameters.bossIndex].active)
-                        {
-                            int temppoint = 10000 * Player.Multiplier;
-                            Player.Score += temppoint;
-                            msg = new Message(graphicsDevice, temppoint.ToString() + " pts.", 3500, fontMed, new Vector2(200, 200), PlanetoideMantle.RotationMatrix * Matrix.CreateTranslation(PlanetoideMantle.Position));
-                            listMessage.Add(msg);
-                            levelSubPhase++;
-                        }
-                        break;
-                    case 1:
-                        switch (GameMode)
-                        {
-                            case eGameMode.ForwardMode:
-                            case eGameMode.ArcadeMode:
-                                PlayerForceIncoming(ms);
-                                if (!PlayerIncomingSequenceActive)
-                                {
-                                    endLevelState = 1;
-                                    levelSubPhase++;
-                                }
-                                break;
-                            case eGameMode.OneShotMode:
-                                SetGameOver();
-                                levelSubPhase++;
-                                break;
-                        }
-                        break;
-                    case 2:
-                        break;
-                    default:
-                        break;
-                }
-
-                if (BossLight.State > 0)
-                {
-                    BossLight.Update();
-                    BossLight.RotationMatrix = Player.RotationMatrix;
-                    BossLight.Scale = MathHelper.Lerp(BossLight.Scale,2f, ms / 250);
-                    switch (BossLight.State)
-                    {
-                        case 0:
-                            break;
-                        case 1:
-                            BossLight.Active = true;
-                            BossLight.Visible = true;
-                            ScreenManager.music.Stop();
-                            BossLight.State++;
-                            break;
-                        case 2:
-                            BossLight.alpha = MathHelper.Lerp(BossLight.alpha, 1f, ms / 100);
-                            if (BossLight.Scale > 1.5f)
-                            {
-                                BossLight.State++;
-                            }
-                            break;
-                        case 3:
-                            BossLight.alpha = MathHelper.Lerp(BossLight.alpha, 0f, ms / 500);
-                            break;
-                    }
-                }
-            }
-
-            UpdateBarriera(gameTime);
-
-            SkyBox_LayerA.RotationMatrix = Matrix.CreateRotationZ(SkyBoxA_rot += ms * SkyBoxA_rotVel);
-            SkyBox_LayerB.RotationMatrix = Matrix.CreateRotationZ(SkyBoxB_rot += ms * SkyBoxB_rotVel);
-
-            UpdateMirino(gameTime);
-            UpdateParticlesManager(gameTime);
-            int i_;
-            for (int i = 0; i < UfosFlockEnemy.Length; i++)
-            {
-                UfosFlockEnemy[i].Update(gameTime, Player.Position, Player);
-                for (i_ = 0; i_ < UfosFlockEnemy[i].mines.arrayMineData.Length; i_++)
-                {
-                    if (UfosFlockEnemy[i].mines.arrayMineData[i_].explosion.timer > TimeSpan.Zero)
-                    {
-                        particlesExplosionLarge.AddParticle(UfosFlockEnemy[i].mines.arrayMineData[i_].mine.Position, new Vector3(0f, 0f, 0f), UfosFlockEnemy[i].mines.arrayMineData[i_].mine.RotationMatrix);
-                    }
-                }
-                if (UfosFlockEnemy[i].Active())
-                    for (int u = 0; u < UfosFlockEnemy[i].GetNumUfos(); u++)
-                    {
-                        if (UfosFlockEnemy[i].GetBaseModel(u).Active)
-                            if (UfosFlockEnemy[i].Killed(u) && UfosFlockEnemy[i].TimerExplosion(u) > TimeSpan.Zero)
-                            {
-                                particlesExplosionSmall.AddParticle(UfosFlockEnemy[i].GetBaseModel(u).Position, new Vector3(0f, 0f, 0f), UfosFlockEnemy[i].GetBaseModel(u).RotationMatrix);
-                            }
-                    }
-            }
-
-            for (i_ = 0; i_ < bonusUfoMina.Length; i_++)
-            {
-                bonusUfoMina[i_].Update(gameTime);
-            }
-            for (i_ = 0; i_ < bonusRubble.Length; i_++)
-            {
-                bonusRubble[i_].Update(gameTime);
-            }
-            bonusUfoPerfect.Update(gameTime);
-            bonusUfoPowerUp.Update(gameTime);
-
-            UpdateFallObjects(gameTime);
-
-            UpdateMessage(gameTime);
-
-            UpdateInterface(gameTime);
-
-
-            switch (endLevelState)
-            {
-                case 1:
-                    if (!PlayerIncomingSequenceActive)
-                    {
-                        Player.alpha = 1f;
-                        endLevelState++;
-                    }
-                    break;
-                case 2:
-                    Jumpgate.State = 1;
-                    mirino.model[0].alpha -= ms * 0.001f;
-                    mirino.model[1].alpha -= ms * 0.001f;
-                    if (mirino.model[0].alpha <= 0f && mirino.model[1].alpha <= 0f)
-                    {
-                        mirino.model[0].alpha = 0;
-                        mirino.model[1].alpha = 0;
-                        ScreenManager.music.StartFadeOut(0.001f);
-                        audio.soundBank.PlayCue("Jumpgate");
-                        endLevelState++;
-                    }
-                    break;
-                case 3:
-                    msg = new Message(graphicsDevice, "LEVEL COMPLETED", 3000, fontMed, new Vector2(0, -200), Matrix.Identity);
-                    msg.Color = levelMsgColorHiLight;
-                    listMessage.Add(msg);
-                    endLevelState++;
-                    break;
-                case 4:
-                    if (Player.OrbitRay < 1500f)
-                    {
-                        if (Player.alpha > 0f)
-                        {
-                            Player.alpha -= ms * 0.0005f;
-                        }
-                        else
-                        {
-                            Player.alpha = 0f;
-                        }
-                    }
-                    if (Player.OrbitRay < -1000f && Player.alpha == 0f)
-                    {
-                        endLevelState++;
-                    }
-                    break;
-                case 5:
-                    ScreenManager.fadeInOutOverall.Start(eFadeType.Out, 0.0003f, new Vector3(0, 0, 0));
-                    endLevelState++;
-                    break;
-                case 6:
-                    bool soundFadeOff = true;
-                    for (int i = 0; i < UfosFlockEnemy.Length; i++)
-                    {
-                        if (UfosFlockEnemy[i].Active())
-                        {
-                            if (UfosFlockEnemy[i].SoundBackgroundFadeOff(gameTime, 0.00005f))
-                                soundFadeOff = false;
-                            else
-                                UfosFlockEnemy[i].StopAllSounds();
-                        }
-                    }
-                    masterVolumeSounds = MathHelper.Lerp(masterVolumeSounds, 0, ms / 400);
-                    masterVolumeSounds = MathHelper.Clamp(masterVolumeSounds, 0, 1);
-                    soundCategory.SetVolume(masterVolumeSounds);
-
-                    if (ScreenManager.fadeInOutOverall.End())
-                    {
-                        if (soundFadeOff && Math.Round(masterVolumeSounds, 2) == 0 && ScreenManager.music.Stopped())
-                        {
-                            soundCategory.Stop(AudioStopOptions.AsAuthored);
-                            ScreenManager.AddScreen(new SaveGameMenuScreen(Player.Score, currentLevel, 8), ScreenManager.playerIndex); 
-                            endLevelState++;
-                        }
-                    }
-                    break;
-                case 7:
-                    endLevelState++;
-                    break;
-                case 8:
-                    int NextLevel = currentLevel;
-                    if (currentLevel < 8)
-                    {
-                        ScreenManager.fadeInOutOverall.Start(eFadeType.In, 0.0003f, new Vector3(0, 0, 0));
-                        if (demoMode)
-                        {
-                            if (currentLevel == 2)
-                                NextLevel = 5;
-                            if (currentLevel == 5)
-                                NextLevel = 9;
-                        }
-                        else
-                            if (NextLevel < 8)
-                                NextLevel++;
-                        StartLevel(NextLevel,eLevelPhase.Skud);
-                    }
-                    else
-                    {
-                        TransitionPosition = 1f;
-                        if (GameMode != eGameMode.OneShotMode)
-                            LoadingScreen.Load(ScreenManager, false, null, new CreditsMenuScreen());
-                        else
-                            SetGameOver();
-                    }
-                    break;
-                default:
-                    break;
-            }
-
-            if (endLevelState >= 2)
-            {
-                Player.OrbitRay -= 10f;
-                if (Camera.OrbitDistance > 100f)
-                {
-                    Camera.OrbitDistance -= 5f;
-                }
-            }
-
-            switch (GameState)
-            {
-                case eGameState.Play:
-                    if (levelParameters.Timer > TimeSpan.Zero)
-                    {
-                        if (endLevelState == 0)
-                        {
-                            if (levelPhase == eLevelPhase.Skud || levelPhase == eLevelPhase.Attack || (levelPhase == eLevelPhase.Core && levelSubPhase < 2))
-                                levelParameters.Timer -= gameTime.ElapsedGameTime;
-                        }
-                        if (levelParameters.Timer.TotalSeconds <= 15 && levelParameters.Timer.Seconds != levelTimerLastSeconds)
-                        {
-                            levelTimerLastSeconds = levelParameters.Timer.Seconds;
-                            audio.soundBank.PlayCue("Timer_Countdown");
-                        }
-
-                    }
-                    else
-                    {
-                        levelParameters.Timer = TimeSpan.Zero;
-                        Player.Life = 0;
-                        PlayerDeathSetup();
-                    }
-                    break;
-                case eGameState.StartIntro:
-                    if (restartIntroPauseTimer > TimeSpan.Zero)
-                        restartIntroPauseTimer -= gameTime.ElapsedGameTime;
-                    else
-                    {
-                        restartIntroPauseTimer = TimeSpan.Zero;
-                        GameState = eGameState.Play;
-                    }
-                    break;
-                case eGameState.Continue:
-                    if (timerContinueCountDown > TimeSpan.FromMilliseconds(-1000))
-                        timerContinueCountDown -= gameTime.ElapsedGameTime;
-                    else
-                    {
-                        timerContinueCountDown = TimeSpan.Zero;
-                        SetGameOver();
-                    }
-                    break;
-                case eGameState.GameOver:
-                    if (timerGameOver > TimeSpan.Zero)
-                        timerGameOver -= gameTime.ElapsedGameTime;
-                    else
-                    {
-                        masterVolumeSounds = MathHelper.Lerp(masterVolumeSounds, 0, ms / 400);
-                        masterVolumeSounds = MathHelper.Clamp(masterVolumeSounds, 0, 1);
-                        soundCategory.SetVolume(masterVolumeSounds);
-                        if (Math.Round(masterVolumeSounds, 2) == 0 && ScreenManager.music.Stopped())
-                        {
-                            soundCategory.Stop(AudioStopOptions.AsAuthored);
-                            timerGameOver = TimeSpan.Zero;
-                            LoadingScreen.Load(ScreenManager, false, null, null, new MainMenuScreen());
-                        }
-                    }
-                    break;
-            }
-
-            UpdateCombo(gameTime);
-
-            if (Player.Score >= HiScore)
-            {
-                HiScore = Player.Score;
-            }
-            ScreenManager.fadeInOutOverall.Update(gameTime);
+            public BaseModel baseModel;
+            public Bonus bonus;
+            public eSatelliteType type;
+            public int energy;
+            public TimeSpan timerExplosion;
+            public float orbit;
+            public Vector2 addVel;
+            public bool orbitReverseAxes;
+            public bool toggleSpin;
+            public bool orbitChangeable;
         }
 
-        public void UpdateCombo(GameTime gameTime)
+        private const int maxSatellites = 12;
+        private const int maxSatellitesKiller = 6;
+        private const int maxSatellitesTarget = 6;
+        #endregion
+
+        #region Planetoide
+        private struct PlanetoideData
         {
-            float ms = (float)gameTime.ElapsedGameTime.TotalMilliseconds;
-            switch (comboState)
-            {
-                case eComboState.Load:
-                    if (comboTimer_ms > TimeSpan.Zero)
-                    {
-                        comboTimer_ms -= gameTime.ElapsedGameTime;
-                    }
-                    else
-                    {
-                        comboTimer_ms = TimeSpan.FromMilliseconds(15000);
-                        if (Player.comboCounter > 0)
-                        {
-                            Player.comboCounter--;
-                        }
-                    }
-                    break;
-                case eComboState.TransformationIn:
-                    switch (jetboyHugeTransformState)
-                    {
-                        case 0: 
-                            if (!PlayerIncomingSequenceActive)
-                            {
-                                JetboyHugeLight.State = 0;
-                                Player.InvulnerabilityMilliseconds = Int32.MaxValue;
-                                Player.State = ePlayerState.InvulnerabilityNoBlink;
-                                audio.soundBank.PlayCue("Jetboy_Huge_Transformation_In");
-                                jetboyHugeTransformState++;
-                            }
-                            break;
-                        case 1:
-                            Player.alpha -= ms * 0.003f;
-                            if (Player.alpha <= 0f)
-                            {
-                                Player.alpha = 0f;
-                                jetboyHugeTransformState++;
-                            }
-                            break;
-                        case 2:
-                            Player.ModelTypeIndex = 1;  //jetboy huge
-                            JetboyHugeBalls.alpha = 0f;
-                            JetboyHugeBalls.Scale = 0.1f;
-                            jetboyHugeTransformState++;
-                            break;
-                        case 3:
-                            if (Player.alpha < 1f)
-                                Player.alpha += ms * 0.003f;
-                            else
-                                Player.alpha = 1f;
-                            if (JetboyHugeBalls.alpha < 1f)
-                                JetboyHugeBalls.alpha += 0.001f * ms;
-                            else
-                                JetboyHugeBalls.alpha = 1f;
-                            if (JetboyHugeBalls.Scale < 1f)
-                                JetboyHugeBalls.Scale += 0.005f * ms;
-                            else
-                                JetboyHugeBalls.Scale = 1f;
-                            if (JetboyHugeBalls.alpha == 1f && JetboyHugeBalls.Scale == 1f && Player.alpha == 1f && !JetboyHugeLight.Active)
-                            {
-                                jetboyHugeTransformState++;
-                            }
-                            break;
-                        case 4:
-                            comboTimer_ms = TimeSpan.FromMilliseconds(15000);
-                            comboState = eComboState.Activated;
-                            break;
-                    }
-                    switch (JetboyHugeLight.State)
-                    {
-                        case 0:
-                            JetboyHugeLight.alpha = 0f;
-                            JetboyHugeLight.Scale = 0.3f;
-                            JetboyHugeLight.Active = true;
-                            JetboyHugeLight.State++;
-                            break;
-                        case 1:
-                            JetboyHugeLight.Scale += ms * 0.004f; 
-                            if (JetboyHugeLight.alpha < 1f)
-                                JetboyHugeLight.alpha += ms * 0.003f;
-                            else
-                            {
-                                JetboyHugeLight.alpha = 1f;
-                                JetboyHugeLight.State++;
-                            }
-                            break;
-                        case 2:
-                            if (JetboyHugeLight.alpha > 0f)
-                                JetboyHugeLight.alpha -= ms * 0.001f;
-                            else
-                            {
-                                JetboyHugeLight.alpha = 0f;
-                                JetboyHugeLight.State++;
-                            }
-                            break;
-                        case 3:
-                            JetboyHugeLight.Active = false;
-                            break;
-                    }
-                    break;
-                case eComboState.TransformationOut:
-                    switch (jetboyHugeTransformState)
-                    {
-                        case 0:
-                            JetboyHugeLight.State = 0; 
-                            audio.soundBank.PlayCue("Jetboy_Huge_Transformation_Out");
-                            jetboyHugeTransformState++;
-                            break;
-                        case 1:
-                            Player.alpha -= ms * 0.003f;
-                            if (Player.alpha <= 0f)
-                            {
-                                Player.alpha = 0f;
-                                jetboyHugeTransformState++;
-                            }
-                            break;
-                        case 2:
-                            Player.ModelTypeIndex = 0;  //jetboy
-                            jetboyHugeTransformState++;
-                            break;
-                        case 3:
-                            if (Player.alpha < 1f)
-                                Player.alpha += ms * 0.003f;
-                            else
-                                Player.alpha = 1f;
-                            if (JetboyHugeBalls.alpha > 0f)
-                                JetboyHugeBalls.alpha -= 0.001f * ms;
-                            else
-                                JetboyHugeBalls.alpha = 0f;
-                            if (JetboyHugeBalls.Scale > 0.1f)
-                                JetboyHugeBalls.Scale -= 0.0005f * ms;
-                            if (JetboyHugeBalls.alpha == 0f && Player.alpha == 1f && !JetboyHugeLight.Active)
-                            {
-                                jetboyHugeTransformState++;
-                            }
-                            break;
-                        case 4:
-                            comboState = eComboState.Unload;
-                            Player.InvulnerabilityMilliseconds = 0;
-                            Player.State = ePlayerState.Play;
-                            break;
-                    }
-                    switch (JetboyHugeLight.State)
-                    {
-                        case 0:
-                            JetboyHugeLight.alpha = 0f;
-                            JetboyHugeLight.Scale = 0.3f;
-                            JetboyHugeLight.Active = true;
-                            JetboyHugeLight.State++;
-                            break;
-                        case 1:
-                            JetboyHugeLight.Scale += ms * 0.004f;
-                            if (JetboyHugeLight.alpha < 1f)
-                                JetboyHugeLight.alpha += ms * 0.003f;
-                            else
-                            {
-                                JetboyHugeLight.alpha = 1f;
-                                JetboyHugeLight.State++;
-                            }
-                            break;
-                        case 2:
-                            if (JetboyHugeLight.alpha > 0f)
-                                JetboyHugeLight.alpha -= ms * 0.001f;
-                            else
-                            {
-                                JetboyHugeLight.alpha = 0f;
-                                JetboyHugeLight.State++;
-                            }
-                            break;
-                        case 3:
-                            JetboyHugeLight.Active = false;
-                            break;
-                    }
-                    break;
-                case eComboState.Activated:
-                    if (comboTimer_ms > TimeSpan.Zero)
-                    {
-                        comboTimer_ms -= gameTime.ElapsedGameTime;
-                    }
-                    else
-                    {
-                        comboState = eComboState.TransformationOut;
-                        jetboyHugeTransformState = 0;
-                    }
-                    break;
-                case eComboState.Unload:
-                    if (!PlayerIncomingSequenceActive)
-                    {
-                        if (comboTimer_ms > TimeSpan.Zero)
-                        {
-                            comboTimer_ms -= gameTime.ElapsedGameTime;
-                        }
-                        else
-                        {
-                            if (Player.comboCounter > 0)
-                            {
-                                Player.comboCounter--;
-                            }
-                            comboTimer_ms = TimeSpan.FromMilliseconds(700);
-                            if (Player.comboCounter == 0 && JetboyHugeBalls.alpha == 0f)
-                            {
-                                comboTimer_ms = TimeSpan.Zero;
-                                comboState = eComboState.Load;
-                                Player.comboCounter = 0;
-                            }
-                        }
-                    }
-                    break;
-                case eComboState.Ready:
-                    break;
-                default:
-                    break;
-            }
+            public Vector3 rot;
+            public Vector3 rotVel;
+            public Matrix world;
+            public Vector4 lightColor;
+            public Vector4 ambientLightColor;
+            public float shininess;
+            public float specularPower;
+            public int zolleToKill;
+            public int meshIndexTarget;
+        };
+
+        private SatelliteData[] satelliteData;
+
+        private PlanetoideData planetoideData;
+        private PlanetoideMeshData[] planetoideMeshData;
+        private Rubbles[] planetoideDetriti;
+        #endregion
+
+        #region UFO
+        private Ufos[] UfosFlockEnemy;
+        #endregion
+
+        #region ShotSetup
+        /// <summary>
+        /// List of obstacles that player's shot must check for collision
+        /// </summary>
+        private List<BaseModel> objectShotObstacles;
+        #endregion
+
+        #region Level Parameters
+        public const int MaxLevels = 8;
+        public const int levelTimeBaseDuration_min = 5;
+        private Matrix[] transforms_target;
+        private Matrix[] transforms_planetoide;
+
+        private LevelParameters levelParameters;
+        private int currentLevel;
+        private LevelSetup levelSetup;
+
+        private TimeSpan endLevelTimer;
+        private int endLevelState;
+
+        public const int RestartIntroPause_msec = 3000;
+        private TimeSpan restartIntroPauseTimer;
+
+        public int HiScore;
+        private Texture2D texButtonA;
+
+        #endregion
+
+        #region Combo System
+
+        public const int comboStepDuration_msec = 15000;
+        public const int comboDuration_msec = 15000;
+        private TimeSpan comboReadyBlinkTimer;
+        public Texture2D texIfTime, texIfMultiply, texIfLife;
+        public Texture2D[] texIfBomb;
+        public Texture2D[] texIfCombo;
+        private TimeSpan comboTimer_ms;
+
+        private enum eComboState
+        {
+            off,
+            Load,
+            Colling = Load,
+            Ready,
+            TransformationIn,
+            Activated,
+            TransformationOut,
+            Unload
         }
+        private eComboState comboState = eComboState.off;
+
+        #endregion
+        #region FallObject
+
+        private const int ufoPowerupEnergy = 15;
+        private const int maxFallObject = 32;
+        private TimeSpan fallObjectTimer_ms;
+        private FallObject[] FallObject;
+        private Random fallObjectRnd = new Random();
+
+        #endregion
+
+        #region Particles
+
+        private const int maxParticlesManagers = 8;
+
+        private struct structParticlesManager
+        {
+            public ParticleSystem particleSystem;
+            public Vector3 position;
+            public Matrix matrixRotation;
+            public TimeSpan timerDuration;
+            public TimeSpan timerNext;
+            public bool Active;
+        }
+
+        private structParticlesManager[] ParticlesManager;
+
+        #endregion
+        #region TitleMessages
+
+        List<Message> listMessage = new List<Message>();
+        Color levelMsgColor = new Color(0, 255, 255);
+        Color levelMsgColorHiLight = new Color(255, 200, 0);
+
+        #endregion
+
+        #region UserInterface
+        private bool drawUserInterface;
+
+        private int levelTimerLastSeconds;
+        #endregion
+
+        #region GameplayScreen FSM
+
+        enum eGameState
+        {
+            StartIntro,
+            Play,
+            Pause,
+            Continue,
+            GameOver
+        };
+
+        private eGameState GameState;
+        private eGameMode GameMode;
+
+        enum eGameMode
+        {
+            ArcadeMode,
+            OneShotMode,
+            ForwardMode,
+            as_level,
+            as_boss,
+            as_bonus,
+            as_perfect,
+            as_explosion,
+            as_win,
+            as_gameover,
+            as_count
+        };
+
+        #endregion
+
+        #region Post-process Effects
+        private BloomPostprocess.BloomComponent bloom;
+        private int bloomSettingsIndex = 6;
+        #endregion
+
+        #region DevData
+        private bool bDisplayInfos;
+        #endregion
+
+        #region Rubbles Generation
+        public eLevelPhase levelPhase;
+        public int levelSubPhase;
+
+        #endregion
+
+        #region Boss
+        private Boss[] boss;
+        private BaseModel BossLight;
+        private float glow_thickness = 1500;
+
+        #endregion
+
+        #region Gate
+        private BaseModel Jumpgate;
+        private BaseModel JumpgateLight;
+
+
+        #endregion
+
+        #region User Interface
+
+        struct Mirino
+        {
+            public BaseModel[] model;
+            public float[] rotation;
+            public Vector2[] center;
+        };
+
+        private Mirino mirino;
+
+        private Rectangle UIborderFactor;
+
+        private Rectangle safeArea;
+
+        #region Strings
+
+        private Message msg;
+        private string textTarget;
+        private string text;
+        private Random rnd;
+
+        #endregion
+        #region FrameRate
+        private int frame_rate_count = 0;
+        private int frame_rate;
+        private float frame_rate_float;
+        private TimeSpan frame_rate_time = TimeSpan.Zero;
+        #endregion
+        #endregion
+
+		#region Particles System
+
+		ParticleSystem particlesPlayerFireFeedback;
+		ParticleSystem particlesPlayerJet;
+        ParticleEmitter particlesPlayerJetEmitter;
+        ParticleSystem particlesExplosionMed;
+        ParticleSystem particlesExplosionMed2;
+        ParticleSystem particlesExplosionSmall;
+		ParticleSystem particlesExplosionBig;
+        ParticleSystem particlesExplosionZolla;
+        ParticleSystem particlesExplosionLarge;
+        ParticleSystem particlesSkudFeedback;
+        ParticleSystem particlesDetriti;
+        //
+        ParticleSystem particlesPlayerFireHugeBall;
+        ParticleSystem particlesFireMed;
+        //
+        ParticleSystem particlesPoint01;
+        ParticleSystem particlesPoint02;
+        ParticleSystem particlesPoint03;
+        ParticleSystem particlesPoint04;
+        ParticleSystem particlesPoint05;
+        ParticleSystem particlesPoint06;
+        ParticleSystem particlesPoint07;
+
+		#endregion
+
+        #region Bonus / ScoreSystem
+
+        private bool demoMode;
+        private Bonus bonusUfoPerfect;
+        private Bonus bonusUfoPowerUp;
+        private Bonus[] bonusUfoMina;
+        private Bonus[] bonusSkud;
+        private Bonus[] bonusRubble;
+
+        #endregion
+
+        #region Game Speed Control
+        
+        private TimeSpan timerContinueCountDown;
+        private TimeSpan timerGameOver;
+
+        #endregion
+
+        #region SoundCategory
+        private AudioCategory soundCategory;
+        
+        enum Sounds
+        {
+            Player_Fire_01,
+            Player_Fire_02,
+            Player_Fire_03,
+            Explosion_Med_01,
+            Explosion_Small_01,
+            Explosion_Big_01,
+            Explosion_Zolla_01,
+            Explosion_Zolla_02,
+            Explosion_Zolla_03,
+            Explosion_Zolla_04,
+            Explosion_Zolla_05,
+            Explosion_Zolla_06,
+            Explosion_Zolla_07,
+            Shield_Hit_01,
+            Shield_Hit_02,
+            Bonus_Recovery_Shield,
+            Bonus_Recovery_Bomb,
+            Bonus_Ufo_Perfect,
+            Bonus_Ufo_Mina,
+            Bonus_Multiplier,
+            Bonus_Skud,
+            Bonus_Rubble,
+            Bomb_Launch,
+            Bonus_Points_x1,
+            Bonus_Points_x2,
+            Bonus_Points_x3,
+            Bonus_Points_x4,
+            Bonus_Points_x5,
+            Bonus_Points_x6,
+            Bonus_Points_x7,
+            Menu_Blip,
+            Menu_Select,
+            Menu_Precedente,
+            Ufo_Flocking,
+            Ufo_Shot,
+            Ufo_DriedUp,
+            WhipSweep,
+            Player_Rotate_Pulsing,
+            Alert,
+            Player_DeathDissolve,
+            Feedback_Hit_Range_Far,
+            Menu_Falling_Bonus,
+            Player_Hit,
+            Player_Death,
+            Kraken_Hit,
+            Kraken_Hit_02,
+            Kraken_Shot,
+            Kraken_Shot_02,
+            Kraken_Shot_03,
+            Kraken_Explosion_Bomb,
+            Kraken_Idle,
+            Kraken_Launch,
+            Kraken_Laser_Shot,
+            Kraken_Laser_Shot_02,
+            Kraken_Laser_Shot_Feedback,
+            Kraken_Magical_Skin_Feedback,
+            Kraken_Magical_Skin_Feedback_02,
+            Kraken_Explosion,
+            Kraken_Explosion_03,
+            Kraken_DemonEyes_ShotCharging,
+            Kraken_DemonEyes_ShotCharging_02,
+            Kraken_DemonEyes_Laser,
+            Kraken_DemonEyes_Laser_02,
+            Kraken_DemonEyes_Laser_03,
+            Kraken_DemonEyes_LaserEnd,
+            Kraken_DemonEyes_Beam_Hit,
+            Kraken_DemonEyes_Beam_Hit_02,
+            Kraken_DemonEyes_Explosion_01,
+            Kraken_DemonEyes_Explosion_02,
+            Cobra_Hit_01,
+            Cobra_Hit_02,
+            Cobra_DemonEyes_Explosion_01,
+            Cobra_Laser_Shot,
+            Cobra_Laser_Shot_02,
+            Cobra_Laser_Shot_03,
+            Cobra_Laser_Shot_Feedback,
+            Cobra_Shot,
+            Cobra_Launch,
+            Cobra_Magical_Skin_Feedback,
+            Countdown_Blip,
+            DrainedBonus_PlayerShot,
+            CondorProtect_Cover,
+            CondorProtect_PlayerShot,
+            CondorProtect_Zolla,
+            CondorProtect_Shield,
+            Condor_Hit_01,
+            Condor_Hit_02,
+            Condor_Explosion_01,
+            Condor_Explosion_Bomb,
+            Condor_Launch,
+            Music_Stage_1,
+            Music_Stage_2,
+            Music_Stage_3,
+            Music_Stage_4,
+            Music_Stage_Boss,
+            Music_Stage_Ending,
+            Bonus_Extratimer,
+            count
+        }
+        #endregion
+
+        #region TextBlending
+        private string textUIScore;
+        private string textUITimer;
+        private string textUIHiScore;
+        private string textUIMultiplier;
+        private string textUILives;
+        private int numUITimer;
+        private int numUIScore;
+        private int numUIHiScore;
+        private int numUIMultiplier;
+        private int numUILives;
+
+        private Vector2 originUITextTimer;
+
+        /// <summary>
+        /// A pulse of a HUD item: its scale starts at the value given and comes back to 1.
+        /// </summary>
+        class InterfaceFeedback
+        {
+            public bool active;
+            public float scaleAdd = 1;
+
+            public void Start(float scale)
+            {
+                scaleAdd = scale;
+                active = true;
+            }
+
+            public void Update(GameTime gameTime)
+            {
+                if (!active)
+                    return;
+
+                scaleAdd = MathHelper.Lerp(scaleAdd, 1, Math.Min(1, (float)gameTime.ElapsedGameTime.TotalMilliseconds / 150f));
+                if (scaleAdd - 1 < 0.01f)
+                {
+                    scaleAdd = 1;
+                    active = false;
+                }
+            }
+        };
+
+        private InterfaceFeedback interfaceNotifyMultiplier = new InterfaceFeedback();
+        private InterfaceFeedback interfaceNotifyLives = new InterfaceFeedback();
+        private InterfaceFeedback interfaceNotifyTimer = new InterfaceFeedback();
+        #endregion
+
+        #region Miscellanous
+
+        private BaseModel fire_shot_collide;
+        private BaseModel fire_enemy_shot_collide;
+
+        private List<BaseModel> listModel = new List<BaseModel>();
+
+        #region Loading Screen Logic
+
+        bool disposed, loadingContent;
+        int loadingContentStep;
+
+        #endregion
+
+        #region GamePad Stuff
+
+        float padVibrationLeftMotor = 0;
+        float padVibrationRightMotor = 0;
+        bool padVibration = false;
+
+        #endregion
+
+        #region KeyboardSates
+        KeyboardState currKeyboardState = new KeyboardState();
+        KeyboardState prevKeyboardState = new KeyboardState();
+        GamePadState currGamePadState = new GamePadState();
+        GamePadState prevGamePadState = new GamePadState();
+
+        #endregion
+
+
+        float masterVolumeSounds = 1.0f;
+
+        Sounds zollaExplosionSoundIndex = Sounds.Explosion_Zolla_01;
+
+        #endregion
+
+        #region GameplayScreenCore
+
+        public GameplayScreen()
+		{
+			TransitionOnTime = TimeSpan.FromSeconds(1.5);
+			TransitionOffTime = TimeSpan.FromSeconds(0.1);
+        }
+        
+        public override void LoadContent()
+        {
+            // Start the step-by-step content loading.
+            loadingContent = true;
+            loadingContentStep = 0;
+        }
+#endregion
     }
 }
