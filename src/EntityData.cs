@@ -16,24 +16,20 @@ namespace Orbitroid
     }
 
     /// <summary>
-    /// What falls on the planet: a rock (FallShot and Zolla are the same) or a mine.
+    /// What falls on the planet: a rock or a mine.
     /// </summary>
     public enum eFallObjectType
     {
         Zolla,
-        FallShot = Zolla,
         FallMine
     }
 
     /// <summary>
-    /// The phases of a level. The first, the shield, has several names.
+    /// The phases of a level; the first is the shield.
     /// </summary>
     public enum eLevelPhase
     {
         Skud,
-        Mission = Skud,
-        Phase1 = Skud,
-        GameLevelAppear = Skud,
         Attack,
         Core,
         Boss,

@@ -166,7 +166,7 @@ namespace Orbitroid {
             switch(model.State) {
              case 1:
                model.Position -= model.Velocity*dt;
-               if (type == eFallObjectType.FallShot &&
+               if (type == eFallObjectType.Zolla &&
                    planetoideCollisionDetect) {
                    model.State         = 4;
                    timerExplosion   = TimeSpan.FromMilliseconds(800);

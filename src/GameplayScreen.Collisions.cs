@@ -24,7 +24,7 @@ namespace Orbitroid
 
             double elapsedTotalMilliseconds = gameTime.ElapsedGameTime.TotalMilliseconds;
 
-            if (levelPhase == eLevelPhase.GameLevelAppear)
+            if (levelPhase == eLevelPhase.Skud)
             {
                 bool countinueFire = false;
 
@@ -361,7 +361,7 @@ namespace Orbitroid
 
 								planetoideData.zolleToKill--;
 
-								if (comboState == eComboState.Colling)
+								if (comboState == eComboState.Load)
 								{
 									if (i == planetoideData.meshIndexTarget) //se si colpisce randomicamente un obiettivo sbagliato la combo non viene considerata.
 									{
@@ -442,7 +442,7 @@ namespace Orbitroid
 			//EndCollision barriera
 
 			//collisione rock
-			if (levelPhase == eLevelPhase.GameLevelAppear || levelPhase == eLevelPhase.Attack)
+			if (levelPhase == eLevelPhase.Skud || levelPhase == eLevelPhase.Attack)
 			{
 				if (fire_shot_collide == null && Player.FireCollisionTest(PlanetoideMantle, ref fire_shot_collide))
 				{
@@ -634,7 +634,7 @@ namespace Orbitroid
         // CollisionTestPlayer: verifica le collisioni del player con gli oggetti
         private void CollisionTestPlayer(GameTime gameTime)
         {
-            if (Player.State == ePlayerState.Normal)
+            if (Player.State == ePlayerState.Play)
             {
                 for (int i = 0; i < 6; i++)
                 {
@@ -648,14 +648,14 @@ namespace Orbitroid
 
             for (int i = 0; i < UfosFlockEnemy.Length; i++)
             {
-                if (Player.State == ePlayerState.Normal && UfosFlockEnemy[i].Active() && UfosFlockEnemy[i].FireCollisionTest(Player, CollisionType.BoundingSphere, ref fire_enemy_shot_collide))
+                if (Player.State == ePlayerState.Play && UfosFlockEnemy[i].Active() && UfosFlockEnemy[i].FireCollisionTest(Player, CollisionType.BoundingSphere, ref fire_enemy_shot_collide))
                 {
                     PlayerDeathSetup();
                     return;
                 }
             }
 
-            if (Player.State == ePlayerState.Normal)
+            if (Player.State == ePlayerState.Play)
             {
                 if (levelParameters.bossIndex != -1) //BOSS COLLISION
                 {
@@ -667,7 +667,7 @@ namespace Orbitroid
                 }
             }
 
-            if (levelPhase == eLevelPhase.Attack && Player.State == ePlayerState.Normal)
+            if (levelPhase == eLevelPhase.Attack && Player.State == ePlayerState.Play)
             {
                 for (int i = 0; i < planetoideDetriti.Length; i++)
                 {
@@ -679,7 +679,7 @@ namespace Orbitroid
                 }
             }
 
-            if (levelPhase == eLevelPhase.Core && Player.State == ePlayerState.Normal)
+            if (levelPhase == eLevelPhase.Core && Player.State == ePlayerState.Play)
             {
                 for (int i = 0; i < coreDetriti.Length; i++)
                 {
@@ -691,7 +691,7 @@ namespace Orbitroid
                 }
             }
 
-            if (Player.State == ePlayerState.Normal)
+            if (Player.State == ePlayerState.Play)
             {
 
                 for (int i = 0; i < FallObject.Length; i++)
@@ -712,7 +712,7 @@ namespace Orbitroid
                 }
             }
 
-            if (Player.State == ePlayerState.Normal)
+            if (Player.State == ePlayerState.Play)
             {
                 bool closed = false;
                 for (int i = 0; i < UfosFlockEnemy.Length; i++) //calcolo distanza player: il player non deve essere troppo vicina alle mine per morire, anche senza contatto diretto!!!
@@ -732,7 +732,7 @@ namespace Orbitroid
             }
 
             //BOSS COLLISION
-            if (Player.State == ePlayerState.Normal)
+            if (Player.State == ePlayerState.Play)
             {
                 if (levelPhase == eLevelPhase.Boss && levelParameters.bossIndex != -1) //BOSS COLLISION
                 {
@@ -775,7 +775,7 @@ namespace Orbitroid
 
 		private void PlayerDeathSetup()
 		{
-			if (Player.State == ePlayerState.Normal)
+			if (Player.State == ePlayerState.Play)
 			{
 				if (Player.Life == 0)
 				{

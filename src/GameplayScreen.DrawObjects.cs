@@ -28,7 +28,7 @@ namespace Orbitroid
             if (SkudUnlock.State > 0)
                 SkudUnlock.Update();
 
-            if (levelPhase == eLevelPhase.Mission)
+            if (levelPhase == eLevelPhase.Skud)
             {
                 switch (levelSubPhase)
                 {
@@ -104,7 +104,7 @@ namespace Orbitroid
             {
                 case 0:
                     if (skudCellSequenceNum>0)
-                        if (levelPhase==eLevelPhase.Mission && SkudUnlock.Visible)
+                        if (levelPhase==eLevelPhase.Skud && SkudUnlock.Visible)
                             if (skudCellSequenceCounter == skudCellSequenceNum)
                                 SkudUnlock.State += 1;
                     break;

@@ -27,7 +27,7 @@ namespace Orbitroid
             double timer_ms = gameTime.ElapsedGameTime.TotalMilliseconds;
 
             //Draw skud
-            if (levelPhase == eLevelPhase.Phase1)
+            if (levelPhase == eLevelPhase.Skud)
             {
                 if (Skud.Active)
                 {

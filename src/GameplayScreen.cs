@@ -232,7 +232,6 @@ namespace Orbitroid
         {
             off,
             Load,
-            Colling = Load,
             Ready,
             TransformationIn,
             Activated,

@@ -17,12 +17,11 @@ namespace Orbitroid
     }
 
     /// <summary>
-    /// The state of the player; Normal and Play are the same state.
+    /// The state of the player.
     /// </summary>
     public enum ePlayerState
     {
         Play,
-        Normal = Play,
         Invulnerability,
         InvulnerabilityNoBlink,
         KilledPause
