@@ -422,7 +422,7 @@ namespace Orbitroid
             // If the ray is parallel to the triangle plane, there is no collision.
             // This also means that we are not culling, the ray may hit both the
             // back and the front of the triangle.
-            if (determinant > -0.000000000000000000000000000000000000000000001f && determinant < float.Epsilon)
+            if (determinant > -float.Epsilon && determinant < float.Epsilon)
             {
                 result = null;
                 return;

@@ -100,7 +100,7 @@ namespace Orbitroid
 
                                     if (fire_shot_collide != null)
                                     {
-                                        ParticlesManagerStart(eParticlesManager.PlayerFireFeedback, fire_shot_collide.Position, fire_shot_collide.RotationMatrix, particlesSkudFeedback, collisionAlertBlinkInterval, 100);
+                                        ParticlesManagerStart(eParticlesManager.PlayerFireFeedback, fire_shot_collide.Position, fire_shot_collide.RotationMatrix, particlesSkudFeedback, 350, 100);
 
                                         skudHitCounter++;
                                         if(skudHitCounter == SkudHitsForBonus)
@@ -111,7 +111,7 @@ namespace Orbitroid
                                             {
                                                 if(bonusSkud[j].Active == false)
                                                 {
-                                                    bonusSkud[j].Start(fire_shot_collide.Position + Vector3.Normalize(Planetoide.Position - Player.Position) * 500, Vector3.Normalize(Planetoide.Position - Player.Position) * -1.0f, fire_shot_collide.RotationMatrix, 0.4f, PlayerMoveVelMax, maxFallObject, 6, 0, 0, 0, 0, Player);
+                                                    bonusSkud[j].Start(fire_shot_collide.Position + Vector3.Normalize(Planetoide.Position - Player.Position) * 500, Vector3.Normalize(Planetoide.Position - Player.Position) * -1.0f, fire_shot_collide.RotationMatrix, 0.4f, 0.2f, 32, 6, 0, 0, 0, 0, Player);
                                                     break;
                                                 }
                                             }
@@ -132,7 +132,7 @@ namespace Orbitroid
                 //EndCollision Skud
             }
 
-            for (int i = 6; i <= 11; i++)
+            for (int i = maxSatellitesKiller; i < maxSatellites; i++)
             {
                 if (satelliteData[i].baseModel.active && Player.FireCollisionTest(satelliteData[i].baseModel, ref fire_shot_collide))
                 {
@@ -182,7 +182,7 @@ namespace Orbitroid
 
                                 if (UfosFlockEnemy[i].Killed(j))
                                 {
-                                    int score = SkudHitsForBonus * UfosFlockEnemy[i].GetOriginalFlockEnergy() * Player.Multiplier;
+                                    int score = 10 * UfosFlockEnemy[i].GetOriginalFlockEnergy() * Player.Multiplier;
                                     Player.Score += score;
 
                                     if (fire_shot_collide != null)
@@ -211,7 +211,7 @@ namespace Orbitroid
 
                                 if (i == 0 && UfosFlockEnemy[i].Killed(j) == true)
                                 {
-                                    bonusUfoPowerUp.Start(fire_shot_collide.Position + Vector3.Normalize(Planetoide.Position - Player.Position) * 200, Vector3.Normalize(Planetoide.Position - Player.Position) * -1.0f, fire_shot_collide.RotationMatrix, 0.3f, PlayerMoveVelMax, 0, 0, 0, 0, 0, 1, Player);
+                                    bonusUfoPowerUp.Start(fire_shot_collide.Position + Vector3.Normalize(Planetoide.Position - Player.Position) * 200, Vector3.Normalize(Planetoide.Position - Player.Position) * -1.0f, fire_shot_collide.RotationMatrix, 0.3f, 0.2f, 0, 0, 0, 0, 0, 1, Player);
                                 }
 
 
@@ -371,11 +371,11 @@ namespace Orbitroid
 											comboState = eComboState.Ready;
 										}
 
-										comboTimer_ms = TimeSpan.FromMilliseconds(15 * 1000); //tempo per continuare a colloare
+										comboTimer_ms = TimeSpan.FromMilliseconds(comboStepDuration_msec); //tempo per continuare a colloare
 									}
 									else
 									{
-										comboTimer_ms = TimeSpan.FromMilliseconds(15 * 1000); 
+										comboTimer_ms = TimeSpan.FromMilliseconds(comboStepDuration_msec); 
 										if (Player.comboCounter > 0) Player.comboCounter--; //reset() perderebbe tutti i
 																							//"punti" accumulati nella combo colpendo un obiettivo diverso per più di 15 sec. da tutti gli altri
 									}
@@ -636,7 +636,7 @@ namespace Orbitroid
         {
             if (Player.State == ePlayerState.Play)
             {
-                for (int i = 0; i < 6; i++)
+                for (int i = 0; i < maxSatellitesKiller; i++)
                 {
                     if (satelliteData[i].baseModel.Active && Collision.Check_BS_BS(Player, satelliteData[i].baseModel))
                     {

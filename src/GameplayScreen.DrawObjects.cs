@@ -82,7 +82,7 @@ namespace Orbitroid
                         }                        
                         break;
                     case 1:
-                        SkudState.alpha = MathHelper.Lerp(SkudState.alpha, 0, gtMs / PlayerMinDistanceMinaToDie);
+                        SkudState.alpha = MathHelper.Lerp(SkudState.alpha, 0, gtMs / 900.0f);
                         SkudState.Scale = MathHelper.Lerp(SkudState.Scale,  2, gtMs / 800.0f);
                         if (Math.Round(SkudState.alpha, 3) == 0)
                         {

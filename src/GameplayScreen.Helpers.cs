@@ -178,7 +178,7 @@ namespace Orbitroid
         private void JetboyBombCheckCollisionAndDestroy()
         {   
             //Satellites            
-            for (int i = 6; i < maxSatellites; i++)
+            for (int i = maxSatellitesKiller; i < maxSatellites; i++)
             {
                 if ((satelliteData[i].baseModel.Active) &&
                     (Collision.Check_BS_BS(satelliteData[i].baseModel, JetboyBomb)))
@@ -196,7 +196,7 @@ namespace Orbitroid
             }
 
             //All rest satellites
-            for (int i = 0; i < 6; i++)
+            for (int i = 0; i < maxSatellitesKiller; i++)
             {
                 if ((satelliteData[i].baseModel.Active) &&
                     (Collision.Check_BS_BS(satelliteData[i].baseModel, JetboyBomb)))
@@ -204,7 +204,7 @@ namespace Orbitroid
                     satelliteData[i].baseModel.Active = false;
                     satelliteData[i].baseModel.Visible = false;
                     satelliteData[i].energy = 0;
-                    satelliteData[i].timerExplosion = TimeSpan.FromMilliseconds(playerCollisionAlertMinDinstance);
+                    satelliteData[i].timerExplosion = TimeSpan.FromMilliseconds(1000);
                     int points = 500 * Player.Multiplier;
                     Player.Score += points;
                     msg = new Message(graphicsDevice, points.ToString(), 2500, fontSmall,
@@ -227,7 +227,7 @@ namespace Orbitroid
                             UfosFlockEnemy[i].ufoData[j].energy = 0;
                             bool flock_active;
                             UfosFlockEnemy[i].UfoHit(j, out flock_active);
-                            int points = SkudHitsForBonus * UfosFlockEnemy[i].GetOriginalFlockEnergy() * Player.Multiplier;
+                            int points = 10 * UfosFlockEnemy[i].GetOriginalFlockEnergy() * Player.Multiplier;
                             Player.Score += points;
                             msg = new Message(graphicsDevice, points.ToString(), 2500, fontSmall,
                         new Vector2(0, 0), UfosFlockEnemy[i].ufoData[j].baseModel.RotationMatrix * Matrix.CreateTranslation(UfosFlockEnemy[i].ufoData[j].baseModel.Position));
@@ -441,7 +441,7 @@ namespace Orbitroid
 
             //Restart intro pause
             GameState = eGameState.StartIntro;
-            restartIntroPauseTimer = TimeSpan.FromMilliseconds(3000);
+            restartIntroPauseTimer = TimeSpan.FromMilliseconds(RestartIntroPause_msec);
 
             //Global master volume sound setting
             masterVolumeSounds = 1f;
@@ -538,7 +538,7 @@ namespace Orbitroid
                         }
                         if (Player.comboCounter >= 8)
                         {
-                            multiplier = maxSatellites;
+                            multiplier = 12;
                         }
                     }
                     else
@@ -561,7 +561,7 @@ namespace Orbitroid
                     bonusRubble[i].Start(rubbleData[index].model.Position,
                         Vector3.Normalize(rubbleData[index].model.Velocity),
                         rubbleData[index].model.RotationMatrix, 0.35f,
-                        PlayerMoveVelMax, multiplier, multiplierIndex,
+                        0.2f, multiplier, multiplierIndex,
                             wormhole_active, five_points_active, smartbomb_active, 0, Player);
                     break;
                 }

@@ -80,7 +80,7 @@ namespace Orbitroid
 				spriteBatch.DrawString(fontCalibriSmall, textUIMultiplier,
 									   new Vector2(safeArea.Center.X + 20 * gui_scale,
 												   safeArea.Bottom -
-												   ((UIborderFactor.Height + ufoPowerupEnergy) * gui_scale +
+												   ((UIborderFactor.Height + 15) * gui_scale +
 													fontCalibriSmall.MeasureString(textUIMultiplier).Y * (gui_scale * 1))),
 									   colorMultiplyLife, 0, fontCalibriSmall.MeasureString(textUIMultiplier) / 2,
 									   gui_scale, SpriteEffects.None, 0);
@@ -90,7 +90,7 @@ namespace Orbitroid
 					spriteBatch.DrawString(fontCalibriSmall, textUIMultiplier,
 									   new Vector2(safeArea.Center.X + 20 * gui_scale,
 												   safeArea.Bottom -
-												    ((UIborderFactor.Height + ufoPowerupEnergy) * gui_scale +
+												    ((UIborderFactor.Height + 15) * gui_scale +
 													 fontCalibriSmall.MeasureString(textUIMultiplier).Y * (gui_scale * 1))),
 									   colorMultiplyLife, 0, fontCalibriSmall.MeasureString(textUIMultiplier) / 2,
 									   gui_scale * (interfaceNotifyMultiplier.scaleAdd), SpriteEffects.None, 0);
@@ -185,7 +185,7 @@ namespace Orbitroid
 
 				if(comboState == eComboState.Ready)
 				{
-					double timeMax = playerCollisionAlertMinDinstance;
+					double timeMax = 1000;
 
 					comboReadyBlinkTimer -= gameTime.ElapsedGameTime;
 					double blinkTime = (timeMax / 3);

@@ -234,8 +234,8 @@ namespace Orbitroid
 
                     #region ParticlesManager
 
-                    ParticlesManager = new structParticlesManager[8];
-                    for (int t = 0; t < 8; t++)
+                    ParticlesManager = new structParticlesManager[maxParticlesManagers];
+                    for (int t = 0; t < maxParticlesManagers; t++)
                     {
                         ParticlesManager[t].Active = false;
                         ParticlesManager[t].timerDuration = TimeSpan.Zero;
@@ -443,7 +443,7 @@ namespace Orbitroid
                     boss[0].parameters.barrierVelocityRotation = new Vector3(0, -0.001f, 0);
                     boss[0].parameters.fixedPosition = false;
                     boss[0].parameters.onWpDestroyed_motionInvert = true;
-                    boss[0].parameters.onWpDestroyed_timeAttackPause_ms = gameOverPause_ms;
+                    boss[0].parameters.onWpDestroyed_timeAttackPause_ms = 5000;
                     boss[0].parameters.velocity_add_x = 0.02f;
                     boss[0].parameters.velocity_add_y = 0.003f;
                     boss[0].parameters.velocity_rotation = 0.0005f;
@@ -458,18 +458,18 @@ namespace Orbitroid
                     boss[0].SetPart(2, Utils.eDrawMethod.BasicEffect, CollisionType.BoundingSphere, 1.5f);
                     // BasicEffect - Collision
                     boss[0].SetPart(3, Utils.eDrawMethod.BasicEffect, CollisionType.BoundingSphere, 1f);
-                    boss[0].SetFireLinear(playerCollisionAlertMinDinstance, playerCollisionAlertMinDinstance, 100, 30, 1f, 0f, 0f, 0.005f, 1);
-                    boss[0].SetFireRadial(playerCollisionAlertMinDinstance, 3000, 40, 30, 1f, 0f, 0f, 0.005f, 1, 8, false, false, 0.08f);
+                    boss[0].SetFireLinear(1000, 1000, 100, 30, 1f, 0f, 0f, 0.005f, 1);
+                    boss[0].SetFireRadial(1000, 3000, 40, 30, 1f, 0f, 0f, 0.005f, 1, 8, false, false, 0.08f);
                     boss[0].DrawBounding(false);
                     break;
 
                 // Boss_02 - Skeleton
                 case 61:
-                    boss[1] = new Boss(mainGame, Content, graphicsDevice, "Boss_02_a", null, "Boss_02_wp", null, "Ufo_Shot_01", "Ufo_Shot_01", PlayerMinDistanceMinaToDie, Jumpgate, bsr, audio.soundBank);
+                    boss[1] = new Boss(mainGame, Content, graphicsDevice, "Boss_02_a", null, "Boss_02_wp", null, "Ufo_Shot_01", "Ufo_Shot_01", 900f, Jumpgate, bsr, audio.soundBank);
                     boss[1].parameters.barrierVelocityRotation = new Vector3(0, -0.001f, 0);
                     boss[1].parameters.fixedPosition = false;
                     boss[1].parameters.onWpDestroyed_motionInvert = true;
-                    boss[1].parameters.onWpDestroyed_timeAttackPause_ms = gameOverPause_ms;
+                    boss[1].parameters.onWpDestroyed_timeAttackPause_ms = 5000;
                     boss[1].parameters.velocity_add_x = 0.02f;
                     boss[1].parameters.velocity_add_y = 0.003f;
                     boss[1].parameters.velocity_rotation = 0.0005f;
@@ -484,7 +484,7 @@ namespace Orbitroid
                     boss[1].SetPart(2, Utils.eDrawMethod.BasicEffect, CollisionType.BoundingSphere, 1.5f);
                     // BasicEffect - Collision
                     boss[1].SetPart(3, Utils.eDrawMethod.BasicEffect, CollisionType.BoundingSphere, 1f);
-                    boss[1].SetFireLinear(playerCollisionAlertMinDinstance, playerCollisionAlertMinDinstance, 100, 30, 1f, 0f, 0f, 0.005f, 1);
+                    boss[1].SetFireLinear(1000, 1000, 100, 30, 1f, 0f, 0f, 0.005f, 1);
                     boss[1].SetFireRadial(1500, 4000, 40, 30, 1f, 0f, 0f, 0.005f, 1, 8, false, false, 0.08f);
 
                     boss[1].DrawBounding(false);
@@ -492,11 +492,11 @@ namespace Orbitroid
 
                 // Boss_03 - Claw
                 case 62:
-                    boss[2] = new Boss(mainGame, Content, graphicsDevice, "Boss_03_a", "Boss_03_b", "Boss_03_wp", null, "Ufo_Shot_01", "Ufo_Shot_01", PlayerMinDistanceMinaToDie, Jumpgate, bsr, audio.soundBank);
+                    boss[2] = new Boss(mainGame, Content, graphicsDevice, "Boss_03_a", "Boss_03_b", "Boss_03_wp", null, "Ufo_Shot_01", "Ufo_Shot_01", 900f, Jumpgate, bsr, audio.soundBank);
                     boss[2].parameters.barrierVelocityRotation = new Vector3(0, -0.001f, 0);
                     boss[2].parameters.fixedPosition = false;
                     boss[2].parameters.onWpDestroyed_motionInvert = true;
-                    boss[2].parameters.onWpDestroyed_timeAttackPause_ms = gameOverPause_ms;
+                    boss[2].parameters.onWpDestroyed_timeAttackPause_ms = 5000;
                     boss[2].parameters.velocity_add_x = 0.02f;
                     boss[2].parameters.velocity_add_y = 0.003f;
                     boss[2].parameters.velocity_rotation = 0.0005f;
@@ -511,18 +511,18 @@ namespace Orbitroid
                     boss[2].SetPart(2, Utils.eDrawMethod.BasicEffect, CollisionType.BoundingSphere, 1.5f);
                     // BasicEffect - Collision
                     boss[2].SetPart(3, Utils.eDrawMethod.BasicEffect, CollisionType.BoundingSphere, 1f);
-                    boss[2].SetFireLinear(playerCollisionAlertMinDinstance, playerCollisionAlertMinDinstance, 100, 30, 1f, 0f, 0f, 0.005f, 1);
-                    boss[2].SetFireRadial(playerCollisionAlertMinDinstance, 3000, 40, 30, 1f, 0f, 0f, 0.005f, 1, 8, false, false, 0.08f);
+                    boss[2].SetFireLinear(1000, 1000, 100, 30, 1f, 0f, 0f, 0.005f, 1);
+                    boss[2].SetFireRadial(1000, 3000, 40, 30, 1f, 0f, 0f, 0.005f, 1, 8, false, false, 0.08f);
                     boss[2].DrawBounding(false);
                     break;
 
                 // Boss_04 - ???
                 case 63:
-                    boss[3] = new Boss(mainGame, Content, graphicsDevice, "Boss_04_a", "Boss_04_b", "Boss_04_wp", null, "Ufo_Shot_01", "Ufo_Shot_01", PlayerMinDistanceMinaToDie, Jumpgate, bsr, audio.soundBank);
+                    boss[3] = new Boss(mainGame, Content, graphicsDevice, "Boss_04_a", "Boss_04_b", "Boss_04_wp", null, "Ufo_Shot_01", "Ufo_Shot_01", 900f, Jumpgate, bsr, audio.soundBank);
                     boss[3].parameters.barrierVelocityRotation = new Vector3(0, -0.001f, 0);
                     boss[3].parameters.fixedPosition = false;
                     boss[3].parameters.onWpDestroyed_motionInvert = true;
-                    boss[3].parameters.onWpDestroyed_timeAttackPause_ms = gameOverPause_ms;
+                    boss[3].parameters.onWpDestroyed_timeAttackPause_ms = 5000;
                     boss[3].parameters.velocity_add_x = 0.02f;
                     boss[3].parameters.velocity_add_y = 0.003f;
                     boss[3].parameters.velocity_rotation = 0.0005f;
@@ -537,8 +537,8 @@ namespace Orbitroid
                     boss[3].SetPart(2, Utils.eDrawMethod.BasicEffect, CollisionType.BoundingSphere, 1.5f);
                     // BasicEffect - Collision
                     boss[3].SetPart(3, Utils.eDrawMethod.BasicEffect, CollisionType.BoundingSphere, 1f);
-                    boss[3].SetFireLinear(playerCollisionAlertMinDinstance, 0, playerCollisionAlertMinDinstance, 30, 1f, 0f, 0f, 0.005f, 1);
-                    boss[3].SetFireRadial(PlayerMsBlink, 2000, 40, 30, 1f, 0f, 0f, 0.005f, 1, 8, false, false, 0.08f);
+                    boss[3].SetFireLinear(1000, 0, 1000, 30, 1f, 0f, 0f, 0.005f, 1);
+                    boss[3].SetFireRadial(300, 2000, 40, 30, 1f, 0f, 0f, 0.005f, 1, 8, false, false, 0.08f);
                     boss[3].DrawBounding(false);
                     break;
 

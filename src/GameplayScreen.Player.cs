@@ -242,7 +242,7 @@ namespace Orbitroid
                             cueSound[0] = audio.soundBank.GetCue("Jetboy_Shot_01");
                             cueSound[0].Play();
                         }
-                        Player.FireSetUp(FireType.PowerGun, PlayerFireFreq * 6.0f, 90.0f, PlayerMoveVelMax, 0.0f, 0.01f, 0.0f, maxPlayerCannon01);
+                        Player.FireSetUp(FireType.PowerGun, PlayerFireFreq * 6.0f, 90.0f, 0.2f, 0.0f, 0.01f, 0.0f, maxPlayerCannon01);
                     }
                     Player.FireShot();
                     firePrimary = true;
@@ -305,7 +305,7 @@ namespace Orbitroid
                                 cueSound[2] = audio.soundBank.GetCue("Jetboy_Shot_02");
                                 cueSound[2].Play();
                             }
-                            Player.FireSetUp(FireType.MassiveGun, 80.0f, 40.0f, 0.8f, 0, 0.008f, PlayerMoveVelMax, 2);
+                            Player.FireSetUp(FireType.MassiveGun, 80.0f, 40.0f, 0.8f, 0, 0.008f, 0.2f, 2);
                         }
                         Player.FireShot();
                         fireSecondary = true;
@@ -457,19 +457,19 @@ namespace Orbitroid
                 case eSatelliteType.Killer:
                     //index 0 to 5
 
-                    for (int i = 0; i <= 5; i++)
+                    for (int i = 0; i < maxSatellitesKiller; i++)
                     {
                         satelliteData[i].baseModel.Active = false;
                         satelliteData[i].baseModel.Visible = false;
                     }
 
-                    if (max > 6)
+                    if (max > maxSatellitesKiller)
                     {
-                        //eror max sat is 6
+                        //error: max sat is 6
                         return false;
                     }
 
-                    for (int i = 0; i < (max); i++)
+                    for (int i = 0; i < max; i++)
                     {
                         satelliteData[i].baseModel.Active = true;
                         satelliteData[i].baseModel.Visible = true;
@@ -479,19 +479,19 @@ namespace Orbitroid
                 break;
                 case eSatelliteType.Target:
                     //index 6..5+max
-                    for (int i = 6; i <= 11; i++)
+                    for (int i = maxSatellitesKiller; i < maxSatellites; i++)
                     {
                         satelliteData[i].baseModel.Active = false;
                         satelliteData[i].baseModel.Visible = false;
                     }
 
-                    if (max > 6)
+                    if (max > maxSatellitesTarget)
                     {
-                        //eror max sat is 6
+                        //error: max sat is 6
                         return false;
                     }
 
-                    for (int i = 6; i < (6 + max); i++)
+                    for (int i = maxSatellitesKiller; i < maxSatellitesKiller + max; i++)
                     {
                         satelliteData[i].baseModel.Active = true;
                         satelliteData[i].baseModel.Visible = true;
@@ -510,7 +510,7 @@ namespace Orbitroid
             float elapsedGameTimeMs = (float)gameTime.ElapsedGameTime.TotalMilliseconds;
 
             Camera.OrbitDistance = MathHelper.Lerp(Camera.OrbitDistance, cameraDistance_Near, elapsedGameTimeMs / 2500.0f);
-            if ((int)Math.Ceiling(Camera.OrbitDistance) - 35.0f <= (int)Math.Ceiling(2800.0))
+            if ((int)Math.Ceiling(Camera.OrbitDistance) - 35.0f <= cameraDistance_Near)
             {
                 cameraUpdateDistance = false;
             }
@@ -524,15 +524,14 @@ namespace Orbitroid
             if(Player.TimeBonus >= 5)
             {
                 Player.TimeBonus = 0;
-                int amountSecs = 5;
-                levelParameters.Timer += TimeSpan.FromSeconds(amountSecs);
+                levelParameters.Timer += TimeSpan.FromSeconds(PlayerBonusTimeForExtraTime);
 
-                if (levelParameters.Timer > TimeSpan.FromMinutes(5.0))
+                if (levelParameters.Timer > TimeSpan.FromMinutes(levelTimeBaseDuration_min))
                 {
-                    levelParameters.Timer = TimeSpan.FromMinutes(5.0);
+                    levelParameters.Timer = TimeSpan.FromMinutes(levelTimeBaseDuration_min);
                 }
 
-                msg = new Message(graphicsDevice, "+ "+amountSecs.ToString() +"SEC", 3000, 500, fontMed, new Vector2(150, -50), Planetoide.RotationMatrix * Matrix.CreateTranslation(Planetoide.Position));
+                msg = new Message(graphicsDevice, "+ " + PlayerBonusTimeForExtraTime.ToString() + "SEC", 3000, 500, fontMed, new Vector2(150, -50), Planetoide.RotationMatrix * Matrix.CreateTranslation(Planetoide.Position));
                 msg.Color = new Color(0, 240, 0);
                 listMessage.Add(msg);
 
@@ -631,7 +630,7 @@ namespace Orbitroid
                     Player.OrbitRay = MathHelper.Lerp(Player.OrbitRay, PlayerOrbit_Far, elapsedGameTimeMs / 500.0f);
 
                     //Ship arrive condition
-                    if (Math.Round(Player.OrbitRay, 1) == 1900.0)
+                    if (Math.Round(Player.OrbitRay, 1) == PlayerOrbit_Far)
                     {
                         playerIncomingMoveDone = true;
                     }
@@ -739,7 +738,7 @@ namespace Orbitroid
 
             if (JetboyCollisionAlert.Active == false)
             {
-                for (int i = 0; i <= 5; i++) //satellite killers 0..5
+                for (int i = 0; i < maxSatellitesKiller; i++) //satellite killers 0..5
                 {
                     float dist = Vector3.Distance(Player.Position, satelliteData[i].baseModel.Position);
 

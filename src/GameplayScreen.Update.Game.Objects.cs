@@ -39,7 +39,7 @@ namespace Orbitroid
                 //ricerca dei satelliti
                 if (!noTarget)
                 {
-                    for (int i = 6; i <= 11; i++)
+                    for (int i = maxSatellitesKiller; i < maxSatellites; i++)
                     {
                         if (Collision.Intersect_BS_BS(satelliteData[i].baseModel, bsTarget))
                         {
@@ -339,7 +339,7 @@ namespace Orbitroid
                         break;
                     case 1:
                         //move planetoid scaling down the mantle, globe currently invisibile
-                        if (PlanetoideMantle.Scale > PlayerMoveVelMax)
+                        if (PlanetoideMantle.Scale > 0.2f)
                             PlanetoideMantle.Scale -= elapsed * 0.0001f;
 
                         PlanetoideMantle.alpha -= elapsed * 0.0001f;
@@ -398,7 +398,7 @@ namespace Orbitroid
                             {
                                 coreDetriti[i].Start(PlanetoideCore.Position, rubbleVelocity, PlanetoideCore.RotationMatrix
                                         , levelParameters.coreEmissionVelocityFactor, levelParameters.coreEmissionVelocityFactorRadial, true
-                                        , SkudHitsForBonus, levelParameters.coreRubblesScale);
+                                        , 10, levelParameters.coreRubblesScale);
                                 break;
                             }
                         }
@@ -612,7 +612,7 @@ namespace Orbitroid
 
             if (levelPhase == eLevelPhase.Attack && levelSubPhase == 1)
             {
-                for (int i = 0; i < 6; i++)
+                for (int i = 0; i < maxSatellitesKiller; i++)
                 {
                     satelliteData[i].orbit += elapsed * 0.4f;
                 }
@@ -822,7 +822,7 @@ namespace Orbitroid
                         //setup fall object
                         if (levelParameters.fallObjectType == eFallObjectTypeLevParam.Mix)
                         {
-                            fallType = rnd.Next(1, SkudHitsForBonus);
+                            fallType = rnd.Next(1, 10);
                         }
                         else if (levelParameters.fallObjectType == eFallObjectTypeLevParam.FallZolla)
                         {

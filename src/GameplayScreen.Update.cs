@@ -365,7 +365,7 @@ namespace Orbitroid
                         if (soundFadeOff && Math.Round(masterVolumeSounds, 2) == 0 && ScreenManager.music.Stopped())
                         {
                             soundCategory.Stop(AudioStopOptions.AsAuthored);
-                            ScreenManager.AddScreen(new SaveGameMenuScreen(Player.Score, currentLevel, 8), ScreenManager.playerIndex); 
+                            ScreenManager.AddScreen(new SaveGameMenuScreen(Player.Score, currentLevel, MaxLevels), ScreenManager.playerIndex); 
                             endLevelState++;
                         }
                     }
@@ -375,7 +375,7 @@ namespace Orbitroid
                     break;
                 case 8:
                     int NextLevel = currentLevel;
-                    if (currentLevel < 8)
+                    if (currentLevel < MaxLevels)
                     {
                         ScreenManager.fadeInOutOverall.Start(eFadeType.In, 0.0003f, new Vector3(0, 0, 0));
                         if (demoMode)
@@ -386,7 +386,7 @@ namespace Orbitroid
                                 NextLevel = 9;
                         }
                         else
-                            if (NextLevel < 8)
+                            if (NextLevel < MaxLevels)
                                 NextLevel++;
                         StartLevel(NextLevel,eLevelPhase.Skud);
                     }
@@ -493,7 +493,7 @@ namespace Orbitroid
                     }
                     else
                     {
-                        comboTimer_ms = TimeSpan.FromMilliseconds(15000);
+                        comboTimer_ms = TimeSpan.FromMilliseconds(comboStepDuration_msec);
                         if (Player.comboCounter > 0)
                         {
                             Player.comboCounter--;
@@ -546,7 +546,7 @@ namespace Orbitroid
                             }
                             break;
                         case 4:
-                            comboTimer_ms = TimeSpan.FromMilliseconds(15000);
+                            comboTimer_ms = TimeSpan.FromMilliseconds(comboDuration_msec);
                             comboState = eComboState.Activated;
                             break;
                     }
