@@ -757,7 +757,7 @@ namespace Orbitroid
                         part[i].baseModel.Meshes[j].RotationVelocity = Vector3.Zero;
                         if (i == 2)
                         {
-                            part[i].meshData[j].energy = parameters.weaksPointEnergy;
+                            part[i].meshData[j].energy = parameters.weakPointsEnergy;
                         }
                     }
                 }
@@ -767,16 +767,16 @@ namespace Orbitroid
         public void Hit(int part_index, ref bool mesh_killed, int mesh_energy_subtract, Chacacter player)
         {
             mesh_killed = false; // if mesh ==0 no collision or a no-important collision
-            bool[] s = part[part_index].baseModel.CollisionData.MeshCollide;
+            bool[] mesh_collide = part[part_index].baseModel.CollisionData.MeshCollide;
 
             if (part_index == 2) // if weakpoint part
             {
-                for (int i = 0; i < (s.Length); i++)
+                for (int i = 0; i < mesh_collide.Length; i++)
                 {
                     if (part[part_index].baseModel.CollisionData.MeshCollide[i])
                     {
-                        string s2 = part[part_index].baseModel.GetMeshName(i);
-                        if (s2.Contains("wp_")) // if collide mesh is importat...
+                        string mesh_name = part[part_index].baseModel.GetMeshName(i);
+                        if (mesh_name.Contains("wp_")) // if collide mesh is importat...
                         {
                             
                             part[part_index].meshData[i].energy -= mesh_energy_subtract;
@@ -838,7 +838,7 @@ namespace Orbitroid
                                     part[part_index].meshData[i].bonus.Start(part[part_index].baseModel.GetBoundingSphere(i).Center + (Vector3.Normalize(centerObject.Position - target.Position) * 600), Vector3.Normalize(centerObject.Position - target.Position) * -2, part[part_index].baseModel.RotationMatrix, 0.3f, 0.25f, 32, 3, 0, bonus_type, 0, 0, player);
                                 }
 
-                                SetKilledMeshesNameContains("linked_" + s2);
+                                SetKilledMeshesNameContains("linked_" + mesh_name);
                                 mesh_killed = true;
 
                                 // check for complete killed
@@ -868,7 +868,7 @@ namespace Orbitroid
 
             if (part_index == 3) // if barrier part
             {
-                for (int i = 0; i < (s.Length); i++)
+                for (int i = 0; i < mesh_collide.Length; i++)
                 {
                     if (part[part_index].baseModel.CollisionData.MeshCollide[i])
                     {

@@ -20,7 +20,7 @@ namespace Orbitroid
         public float weakPointsVelocityRotation;
         public Vector3 barrierVelocityRotation;
         // hit points of each weak point
-        public int weaksPointEnergy;
+        public int weakPointsEnergy;
         // on a weak point killed: the motion may turn, and the attack pauses
         public bool onWpDestroyed_motionInvert;
         public double onWpDestroyed_timeAttackPause_ms;

@@ -95,13 +95,13 @@ namespace Orbitroid {
              bsr, null, null, soundBank);
             fallMineFire.ActivationDuration = 1000.0;
             fallMineFire.ActivationPause    =    0.0;
-            fallMineFire.SetUp(1000.0, // shot 'timer' param value
-             4.0f, // shot 'move_factor' param value (in/out)
-             1.0f, // shot 'scale_factor' param value (grow/decrease)
-             0.0f, // shot 'rotation_velocity_inside_factor' param value ( if '1' rotation in)
-             0.0f, // shot 'rotation_velocity_outside_factor' param value ( if '1' rotation out)
-             0.008f, // shot 'alpha_velocity' param value (appearance/disappearance)
-             1);
+            fallMineFire.SetUp(1000.0, // shot frequency (ms)
+             4.0f, // shot velocity
+             1.0f, // shot bounding radius adjust
+             0.0f, // shot offset from the launcher
+             0.0f, // shot scaling
+             0.008f, // shot spin velocity
+             1); // shot hit power
             fallMineFireActive = false;
             planetoide          = listobjectObstacles[0];
             planetoideMantle    = listobjectObstacles.Find(o => o.GetAssetName() == "Planetoide_mantle");

@@ -28,7 +28,7 @@ namespace Orbitroid
         private int fireHitPower;
         private float fireScalingFactor;
         private float fireSpinVel;
-        private float fireShotMaxDinstance;
+        private float fireShotMaxDistance;
         private float fireBoundingRadiusAdjust;
         private double fireDuration_msec;
         private double firePause_msec;
@@ -38,7 +38,7 @@ namespace Orbitroid
         private Vector3 launcherPosition;
         private Vector3 launcherDirection;
         private Matrix launcherRotationMatrix;
-        private float laucherNoiseFactor;
+        private float launcherNoiseFactor;
         private BaseModel target;
 
         /*** Fire Radial ***/
@@ -81,7 +81,7 @@ namespace Orbitroid
             fireHitPower = 1;
             fireScalingFactor = 0;
             fireSpinVel = 0.01f;
-            fireShotMaxDinstance = 2500;
+            fireShotMaxDistance = 2500;
             fireBoundingRadiusAdjust = 1f;
             fireType = eFireEnemyType.Linear;
 
@@ -92,7 +92,7 @@ namespace Orbitroid
             radial.numPoints = 20;
             radial.velocityRadialFactor = 0.2f;
 
-            laucherNoiseFactor = 0f;
+            launcherNoiseFactor = 0f;
             launcherRotationMatrix = Matrix.Identity;
 
             fireCollisionTest = new Collisions();
@@ -106,7 +106,7 @@ namespace Orbitroid
             for (int i = 0; i < maxFireShots; i++)
             {
                 modelFire[i] = new BaseModel(game, content_manager, asset_name,
-                                             bounding_sphere_renderer, bounding_box_renderer, (Material)null);
+                                             bounding_sphere_renderer, bounding_box_renderer, null);
                 modelFire[i].active = false;
                 modelFire[i].visible = false;
             }
@@ -265,9 +265,9 @@ namespace Orbitroid
 
                         }
 
-                    }//if modelmte active
+                    }//if model fire not active
 
-                }//for each mte
+                }//for each model fire
 
                 radialShotsCounter = 0;//reset radial counter
 
@@ -294,7 +294,7 @@ namespace Orbitroid
                     modelFire[i].RotationMatrix = launcherRotationMatrix *
                                                   Matrix.CreateRotationZ(modelFire[i]._rotationZ += elapsedTimeMsec * fireSpinVel);
 
-                    if (Vector3.Distance(modelFire[i].Position, launcherPosition) > fireShotMaxDinstance)
+                    if (Vector3.Distance(modelFire[i].Position, launcherPosition) > fireShotMaxDistance)
                     {
                         modelFire[i].alpha -= (0.0035f * elapsedTimeMsec);
                         if (modelFire[i].alpha <= 0)
@@ -321,7 +321,7 @@ namespace Orbitroid
             fireActivationTimer -= gameTime.ElapsedGameTime;
             if (fireActivationTimer < TimeSpan.Zero)
             {
-                bool no_collides = false;
+                bool blocked = false;
                 Ray LOSRay = new Ray(launcherPosition, Vector3.Normalize(target.Position - launcherPosition));
                 if (object_obstacles !=null && object_obstacles.Count > 0)
                     for (int i = 0; i < object_obstacles.Count; i++)
@@ -331,18 +331,18 @@ namespace Orbitroid
 
                             if (LOSRay.Intersects(object_obstacles[i].GetBoundingSphere(j)) < Vector3.Distance(launcherPosition, target.Position))
                             {
-                                no_collides = true;
+                                blocked = true;
                                 break;
                             }
 
                         }
 
-                        if (no_collides)
+                        if (blocked)
                             break;
 
                     }
 
-                if (!no_collides)
+                if (!blocked)
                 {
                     SetUp(fireFrequency, fireVelocity, fireBoundingRadiusAdjust, 0, 0, fireSpinVel, 1);
                     Shot(Vector3.Normalize(target.Position - launcherPosition));
@@ -482,17 +482,17 @@ namespace Orbitroid
             set { fireVelocity = value; }
         }//Velocity
 
-        public float MaxDinstance
+        public float MaxDistance
         {
-            get { return fireShotMaxDinstance; }
-            set { fireShotMaxDinstance = value; }
-        }//MaxDinstance
+            get { return fireShotMaxDistance; }
+            set { fireShotMaxDistance = value; }
+        }//MaxDistance
 
-        public float LaucherNoiseFactor
+        public float LauncherNoiseFactor
         {
-            get { return laucherNoiseFactor; }
-            set { laucherNoiseFactor = value; }
-        }//LaucherNoiseFactor
+            get { return launcherNoiseFactor; }
+            set { launcherNoiseFactor = value; }
+        }//LauncherNoiseFactor
 
         public double ActivationDuration
         {
@@ -561,7 +561,7 @@ namespace Orbitroid
         public int HitPower
         {
             get { return fireHitPower; }
-            set { fireHitPower = (int)MathHelper.Clamp((float)value, 1, 1000); }
+            set { fireHitPower = (int)MathHelper.Clamp(value, 1, 1000); }
         }//HitPower
 
     }//classFireEnemy
@@ -584,5 +584,5 @@ namespace Orbitroid
             posBeforeCollide = Vector3.Zero;
             velBeforeCollide = Vector3.Zero;
         }
-    }//struct CollisoonData
+    }//struct CollisionData
 }

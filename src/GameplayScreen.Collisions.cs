@@ -26,7 +26,7 @@ namespace Orbitroid
 
             if (levelPhase == eLevelPhase.Skud)
             {
-                bool countinueFire = false;
+                bool wrongCell = false;
 
                 //Collision Skud
                 if (Player.FireCollisionTest(Skud, ref fire_shot_collide))
@@ -57,7 +57,7 @@ namespace Orbitroid
                                         }
                                         else
                                         {
-                                            countinueFire = true;
+                                            wrongCell = true;
                                             skudCellSequenceCounter = 0;
                                             //Restore cells
                                             for (int j = 0; j < Skud.GetModel().Meshes.Count; j++)
@@ -78,7 +78,7 @@ namespace Orbitroid
                                     }
                                 }
 
-                                if (countinueFire == false)
+                                if (wrongCell == false)
                                 {
                                     Int32 score = 50 * Player.Multiplier;
                                     Player.Score += score;

@@ -33,7 +33,7 @@ namespace Orbitroid
 
             if (frame_rate_time.TotalSeconds > 1)
             {
-                frame_rate = (int)(((float)frame_rate_count + 0.5f) / (float)frame_rate_time.TotalSeconds);
+                frame_rate = (int)((frame_rate_count + 0.5f) / (float)frame_rate_time.TotalSeconds);
                 frame_rate_time = TimeSpan.Zero;
                 frame_rate_count = 0;
             }
@@ -112,7 +112,7 @@ namespace Orbitroid
             normalMapEffectParam2.view = view;
             normalMapEffectParam2.projection = projection;
             normalMapEffectParam2.lightPosition = lightPosition;
-            normalMapEffectParam2.lightColor = new Vector4(0.8f, 0.8f, 0.8f, 1); ;
+            normalMapEffectParam2.lightColor = new Vector4(0.8f, 0.8f, 0.8f, 1);
             normalMapEffectParam2.ambientLightColor = new Vector4(0.35f, 0.35f, 0.35f, 1f);
             normalMapEffectParam2.shininess = 0.3f;
             normalMapEffectParam2.specularPower = 6f;

@@ -314,11 +314,11 @@ namespace Orbitroid
                     {
                         if (Collision.Check_BS_BS(boss[boss_index].GetBaseModelPart(model_part), JetboyBomb))
                         {
-                            bool local_lock_skud_weapon = false;
-                            boss[boss_index].Hit(model_part, ref local_lock_skud_weapon,
+                            bool mesh_killed = false;
+                            boss[boss_index].Hit(model_part, ref mesh_killed,
                                 Player.FireHitPower * 50, Player);
                             Player.Score += 100 * Player.Multiplier;
-                            if (local_lock_skud_weapon)
+                            if (mesh_killed)
                             {
                                 Vector3 position = Vector3.Zero;
 
@@ -345,7 +345,7 @@ namespace Orbitroid
         }
 
         /// <summary>
-        /// Return the plametoid mesh to destruct
+        /// Return the planetoid mesh to destruct
         /// </summary>
         /// <returns></returns>
         private int GetPlanetoideMeshNameMin()
@@ -503,30 +503,30 @@ namespace Orbitroid
             {
                 if (bonusRubble[i].Active == false)
                 {
-                    System.Random[] rnd_wormhole_unlock = new System.Random[3];
-                    int[] randomValue_wormhole = new int[3];
-                    rnd_wormhole_unlock[0] = new System.Random();
-                    rnd_wormhole_unlock[1] = rnd_wormhole_unlock[0];
-                    rnd_wormhole_unlock[2] = rnd_wormhole_unlock[0];
-                    randomValue_wormhole[0] = rnd_wormhole_unlock[0].Next(1, 30000);
-                    randomValue_wormhole[1] = rnd_wormhole_unlock[1].Next(1, 31000);
-                    randomValue_wormhole[2] = rnd_wormhole_unlock[2].Next(1, 32000);
-                    int wormhole_active = 0;
-                    int five_points_active = 0;
-                    int smartbomb_active = 0;
-                    if (randomValue_wormhole[0] > 5000 && randomValue_wormhole[0] < 6000)
-                        wormhole_active = 1;
-                    if (randomValue_wormhole[1] > 30000 && randomValue_wormhole[1] < 30500)
-                        five_points_active = 1;
-                    if (randomValue_wormhole[2] > 5000 && randomValue_wormhole[2] < 6000)
-                        smartbomb_active = 1;
+                    System.Random[] rnd_bonus = new System.Random[3];
+                    int[] randomValue_bonus = new int[3];
+                    rnd_bonus[0] = new System.Random();
+                    rnd_bonus[1] = rnd_bonus[0];
+                    rnd_bonus[2] = rnd_bonus[0];
+                    randomValue_bonus[0] = rnd_bonus[0].Next(1, 30000);
+                    randomValue_bonus[1] = rnd_bonus[1].Next(1, 31000);
+                    randomValue_bonus[2] = rnd_bonus[2].Next(1, 32000);
+                    int num_bomb_recharge = 0;
+                    int num_life = 0;
+                    int num_time = 0;
+                    if (randomValue_bonus[0] > 5000 && randomValue_bonus[0] < 6000)
+                        num_bomb_recharge = 1;
+                    if (randomValue_bonus[1] > 30000 && randomValue_bonus[1] < 30500)
+                        num_life = 1;
+                    if (randomValue_bonus[2] > 5000 && randomValue_bonus[2] < 6000)
+                        num_time = 1;
 
                     //Combo multipler
                     int multiplier = 1; //Standard multiplier
-                    int multiplierIndex;
+                    int num_multiply;
                     if (rubbleData[index].model.GetAssetName().Contains("Detriti_a"))
                     {
-                        multiplierIndex = 2;
+                        num_multiply = 2;
 
                         if (Player.comboCounter >= 0 && Player.comboCounter <= 3)
                         {
@@ -543,7 +543,7 @@ namespace Orbitroid
                     }
                     else
                     {
-                        multiplierIndex = 1;
+                        num_multiply = 1;
 
                         if (Player.comboCounter >= 0 && Player.comboCounter <= 3)
                         {
@@ -561,8 +561,8 @@ namespace Orbitroid
                     bonusRubble[i].Start(rubbleData[index].model.Position,
                         Vector3.Normalize(rubbleData[index].model.Velocity),
                         rubbleData[index].model.RotationMatrix, 0.35f,
-                        0.2f, multiplier, multiplierIndex,
-                            wormhole_active, five_points_active, smartbomb_active, 0, Player);
+                        0.2f, multiplier, num_multiply,
+                            num_bomb_recharge, num_life, num_time, 0, Player);
                     break;
                 }
             }
@@ -578,11 +578,8 @@ namespace Orbitroid
             {
                 if (PlayerIncomingSequenceActive)
                 {
-                    bool arrive = false;
                     Player.OrbitRay = MathHelper.Lerp(Player.OrbitRay, PlayerOrbit_Far, time / 500);
                     if (Math.Round(Player.OrbitRay, 1) == PlayerOrbit_Far)
-                        arrive = true;
-                    if (arrive)
                     {
                         Player.State = ePlayerState.Play;
                         PlayerIncomingSequenceActive = false;

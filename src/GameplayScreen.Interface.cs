@@ -161,7 +161,7 @@ namespace Orbitroid
 				if(GameState == eGameState.Continue && timerContinueCountDown >= TimeSpan.Zero)
 				{
 					Color color = levelMsgColorHiLight;
-					Vector2 funnySpace = new Vector2(1,1);
+					Vector2 shadowOffset = new Vector2(1,1);
 
 					text = "CONTINUE";
 					Vector2 origin = fontMed.MeasureString(text) / 2;
@@ -169,7 +169,7 @@ namespace Orbitroid
 					Vector2 textPos = new Vector2(safeArea.Center.X - graphicsDevice.Viewport.Width * pos.X / 1280,
 												  fontMed.MeasureString(text).Y * 1 -
 												  graphicsDevice.Viewport.Height * pos.Y / 720);
-					spriteBatch.DrawString(fontMed, text, textPos + funnySpace, Color.Black, 0, origin, 1, SpriteEffects.None,
+					spriteBatch.DrawString(fontMed, text, textPos + shadowOffset, Color.Black, 0, origin, 1, SpriteEffects.None,
 										   0);
 					spriteBatch.DrawString(fontMed, text, textPos, color, 0, origin, 1, SpriteEffects.None, 0);
 
@@ -178,7 +178,7 @@ namespace Orbitroid
 					pos = new Vector2(0, -350);
 					textPos = new Vector2(safeArea.Center.X - graphicsDevice.Viewport.Width * pos.X / 1280,
 										   fontMed.MeasureString(text).Y * 1 - graphicsDevice.Viewport.Height * pos.Y / 720);
-					spriteBatch.DrawString(fontMed, text, textPos + funnySpace, Color.Black, 0, origin, 1, SpriteEffects.None,
+					spriteBatch.DrawString(fontMed, text, textPos + shadowOffset, Color.Black, 0, origin, 1, SpriteEffects.None,
 										   0);
 					spriteBatch.DrawString(fontMed, text, textPos, color, 0, origin, 1, SpriteEffects.None, 0);
 				}

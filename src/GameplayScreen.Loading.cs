@@ -95,7 +95,7 @@ namespace Orbitroid
                     soundCategory = ScreenManager.AudioObjects.audioEngine.GetCategory("Default");
                     break;
 
-                // post precess (Bloom)
+                // post process (Bloom)
                 case 5:
                     bloom = new BloomPostprocess.BloomComponent(mainGame);
                     this.mainGame.Components.Add(bloom);
@@ -213,7 +213,7 @@ namespace Orbitroid
                     mainGame.Components.Add(particlesPoint07);
                     break;
 
-                // CAMARA
+                // CAMERA
                 case 22:
                     this.Camera = new Camera(graphicsDevice.Viewport);      // basic view
                     this.Camera.Add("Cam1", new Vector3(0, 2000, -4500), new Vector3(0, 0, 1), MathHelper.PiOver4, 1f, 100000f);
@@ -249,17 +249,13 @@ namespace Orbitroid
                     levelSetup = new LevelSetup();
 
                     // SatelliteData
-                    satelliteData = new SatelliteData[(int)maxSatellites];
+                    satelliteData = new SatelliteData[maxSatellites];
 
                     break;
 
                 // Player
                 case 24:
-                    string[] playerModels = new string[] { "Jetboy", "Jetboy_huge" };
-                    Player = new Chacacter(mainGame, Content, playerModels, bsr, bbr, audio.soundBank);
-                    playerModels[0] = null;
-                    playerModels[1] = null;
-                    playerModels = null;
+                    Player = new Chacacter(mainGame, Content, new string[] { "Jetboy", "Jetboy_huge" }, bsr, bbr, audio.soundBank);
                     break;
 
                 // Jetboy_huge_balls
@@ -447,7 +443,7 @@ namespace Orbitroid
                     boss[0].parameters.velocity_add_x = 0.02f;
                     boss[0].parameters.velocity_add_y = 0.003f;
                     boss[0].parameters.velocity_rotation = 0.0005f;
-                    boss[0].parameters.weaksPointEnergy = 600;
+                    boss[0].parameters.weakPointsEnergy = 600;
                     boss[0].parameters.weakPointsVelocityRotation = 0.003f;
                     boss[0].SetTarget(Player);
                     // NormalMap/Opaque - Collision
@@ -473,7 +469,7 @@ namespace Orbitroid
                     boss[1].parameters.velocity_add_x = 0.02f;
                     boss[1].parameters.velocity_add_y = 0.003f;
                     boss[1].parameters.velocity_rotation = 0.0005f;
-                    boss[1].parameters.weaksPointEnergy = 600;
+                    boss[1].parameters.weakPointsEnergy = 600;
                     boss[1].parameters.weakPointsVelocityRotation = 0.003f;
                     boss[1].SetTarget(Player);
                     // NormalMap/Opaque - Collision
@@ -500,7 +496,7 @@ namespace Orbitroid
                     boss[2].parameters.velocity_add_x = 0.02f;
                     boss[2].parameters.velocity_add_y = 0.003f;
                     boss[2].parameters.velocity_rotation = 0.0005f;
-                    boss[2].parameters.weaksPointEnergy = 600;
+                    boss[2].parameters.weakPointsEnergy = 600;
                     boss[2].parameters.weakPointsVelocityRotation = 0.003f;
                     boss[2].SetTarget(Player);
                     // NormalMap/Opaque - Collision
@@ -526,7 +522,7 @@ namespace Orbitroid
                     boss[3].parameters.velocity_add_x = 0.02f;
                     boss[3].parameters.velocity_add_y = 0.003f;
                     boss[3].parameters.velocity_rotation = 0.0005f;
-                    boss[3].parameters.weaksPointEnergy = 600;
+                    boss[3].parameters.weakPointsEnergy = 600;
                     boss[3].parameters.weakPointsVelocityRotation = 0.003f;
                     boss[3].SetTarget(Player);
                     // NormalMap/Opaque - Collision
@@ -546,7 +542,7 @@ namespace Orbitroid
 
                 case 64:
                     // SatelliteData
-                    for (int k = 0; k < (int)maxSatellites; k++)
+                    for (int k = 0; k < maxSatellites; k++)
                     {
                         satelliteData[k].baseModel = new BaseModel();
                         switch (k)

@@ -727,7 +727,7 @@ namespace Orbitroid
                     {
                         float dist = Vector3.Distance(Player.Position, FallObject[i].GetBaseModel().Position);
 
-                        if (dist < playerCollisionAlertMinDinstance && FallObject[i].GetBaseModel().alpha < 1.0f)
+                        if (dist < playerCollisionAlertMinDistance && FallObject[i].GetBaseModel().alpha < 1.0f)
                         {
                             JetboyCollisionAlert.Active = true;
                             break; //loop exit
@@ -742,7 +742,7 @@ namespace Orbitroid
                 {
                     float dist = Vector3.Distance(Player.Position, satelliteData[i].baseModel.Position);
 
-                    if (dist < playerCollisionAlertMinDinstance)
+                    if (dist < playerCollisionAlertMinDistance)
                     {
                         JetboyCollisionAlert.Active = true;
                         break; //loop exit

@@ -24,33 +24,33 @@ namespace Orbitroid
             float magnitude = 150f;
             BoundingSphere bsTarget = new BoundingSphere(Player.Position, magnitude);
             Vector3 direction = Vector3.Normalize(Planetoide.Position - Player.Position);
-            bool noTarget = false;
+            bool targetFound = false;
             while (true)
             {
                 if (levelPhase == eLevelPhase.Attack && Collision.Intersect_BS_BS(Skud, bsTarget))
                 {
-                    noTarget = true;
+                    targetFound = true;
                 }
-                if (Barriera != null && !noTarget && levelPhase != eLevelPhase.Core && Collision.Intersect_BS_BS(Barriera, bsTarget))
+                if (Barriera != null && !targetFound && levelPhase != eLevelPhase.Core && Collision.Intersect_BS_BS(Barriera, bsTarget))
                 {
-                    noTarget = true;
+                    targetFound = true;
                 }
 
                 //ricerca dei satelliti
-                if (!noTarget)
+                if (!targetFound)
                 {
                     for (int i = maxSatellitesKiller; i < maxSatellites; i++)
                     {
                         if (Collision.Intersect_BS_BS(satelliteData[i].baseModel, bsTarget))
                         {
-                            noTarget = true;
+                            targetFound = true;
                             break;
                         }
                     }
                 }
 
                 //ricerca tra gli enemies volanti
-                if (!noTarget)
+                if (!targetFound)
                 {
                     for (int i = 0; i < UfosFlockEnemy.Length; i++)
                     {
@@ -60,11 +60,11 @@ namespace Orbitroid
                             {
                                 if (Collision.Intersect_BS_BS(UfosFlockEnemy[i].GetBaseModel(u), bsTarget))
                                 {
-                                    noTarget = true;
+                                    targetFound = true;
                                     break;
                                 }
                             }
-                            if (!noTarget)
+                            if (!targetFound)
                             {
                                 for (int m = 0; m < UfosFlockEnemy[i].mines.arrayMineData.Length; m++)
                                 {
@@ -72,14 +72,14 @@ namespace Orbitroid
                                     {
                                         if (Collision.Intersect_BS_BS(UfosFlockEnemy[i].mines.arrayMineData[m].mine, bsTarget))
                                         {
-                                            noTarget = true;
+                                            targetFound = true;
                                             break;
                                         }
                                     }
                                 }
                             }
                         }
-                        if (noTarget)
+                        if (targetFound)
                         {
                             break;
                         }
@@ -87,7 +87,7 @@ namespace Orbitroid
                 }
 
                 //ricerca tra gli detriti in rotazione
-                if (!noTarget)
+                if (!targetFound)
                 {
                     for (int i = 0; i < planetoideDetriti.Length; i++)
                     {
@@ -95,11 +95,11 @@ namespace Orbitroid
                         {
                             if (Collision.Intersect_BS_BS(planetoideDetriti[i].GetBaseModel(u), bsTarget))
                             {
-                                noTarget = true;
+                                targetFound = true;
                                 break;
                             }
                         }
-                        if (noTarget)
+                        if (targetFound)
                         {
                             break;
                         }
@@ -107,25 +107,25 @@ namespace Orbitroid
                 }
 
                 //ricerca nel pianeta se non è stato ucciso
-                if (!noTarget && levelPhase == eLevelPhase.Attack && Collision.Intersect_BS_BS(Planetoide, bsTarget))
+                if (!targetFound && levelPhase == eLevelPhase.Attack && Collision.Intersect_BS_BS(Planetoide, bsTarget))
                 {
-                    noTarget = true;
+                    targetFound = true;
                 }
 
                 //ricerca esterna e nell'atmosfera
-                if (!noTarget && levelPhase != eLevelPhase.Core && Collision.Intersect_BS_BS(PlanetoideMantle, bsTarget))
+                if (!targetFound && levelPhase != eLevelPhase.Core && Collision.Intersect_BS_BS(PlanetoideMantle, bsTarget))
                 {
                     break;
                 }
 
                 //ricerca del nucleo
-                if (!noTarget && levelPhase == eLevelPhase.Core && levelSubPhase == 0 && Collision.Intersect_BS_BS(PlanetoideCore, bsTarget))
+                if (!targetFound && levelPhase == eLevelPhase.Core && levelSubPhase == 0 && Collision.Intersect_BS_BS(PlanetoideCore, bsTarget))
                 {
-                    noTarget = true;
+                    targetFound = true;
                 }
 
                 //mirino boss
-                if (!noTarget && levelPhase == eLevelPhase.Boss && levelParameters.bossIndex != -1)
+                if (!targetFound && levelPhase == eLevelPhase.Boss && levelParameters.bossIndex != -1)
                 {
                     int i = levelParameters.bossIndex;
                     if (boss[i].active)
@@ -136,7 +136,7 @@ namespace Orbitroid
                             {
                                 if (Collision.Intersect_BS_BS(boss[i].GetBaseModelPart(p), bsTarget))
                                 {
-                                    noTarget = true;
+                                    targetFound = true;
                                     break;
                                 }
                             }
@@ -144,7 +144,7 @@ namespace Orbitroid
                     }
                 }
 
-                if (noTarget)
+                if (targetFound)
                 {
                     break;
                 }
@@ -168,7 +168,7 @@ namespace Orbitroid
             //se a fine pausa di fine livello
             if (endLevelState > 0)
             {
-                noTarget = false;
+                targetFound = false;
             }
 
             //aggiornamento posizione marker
@@ -182,7 +182,7 @@ namespace Orbitroid
 
             float mirinoDefRotationVel = 0.0003f;
             float mirinoTargetRotationVel = 0.004f;
-            if (!noTarget)
+            if (!targetFound)
             {
                 mirino.rotation[0] -= elapsed * mirinoDefRotationVel;
                 mirino.rotation[1] += elapsed * (mirinoDefRotationVel * 2);
@@ -276,7 +276,7 @@ namespace Orbitroid
                 switch (levelSubPhase)
                 {
                     case 0:
-                        bool planetoideDefended = true;
+                        bool zolleDestroyed = true;
                         //check if zolles are dead
                         for (int i = 0; i < Planetoide.GetModel().Meshes.Count; i++)
                         {
@@ -284,11 +284,11 @@ namespace Orbitroid
                             {
                                 if (Planetoide.Meshes[i].Visible)
                                 {
-                                    planetoideDefended = false;
+                                    zolleDestroyed = false;
                                 }
                             }
                         }
-                        if (planetoideData.zolleToKill == 0 && planetoideDefended)
+                        if (planetoideData.zolleToKill == 0 && zolleDestroyed)
                         {
                             //bonus
                             int score = 5000 * Player.Multiplier;
@@ -695,7 +695,7 @@ namespace Orbitroid
 
             Barriera.Update();
 
-            if ((int)levelPhase > 1)
+            if (levelPhase > eLevelPhase.Attack)
             {
                 if (Barriera.alpha > 0)
                 {

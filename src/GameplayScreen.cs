@@ -22,7 +22,7 @@ namespace Orbitroid
         #region Game Parameters
         private const double PlayerMsBlink = 300;
         private const double collisionAlertBlinkInterval = 350;
-        private const double playerCollisionAlertMinDinstance = 1000;
+        private const double playerCollisionAlertMinDistance = 1000;
         private double PlayerFireFreq = 20;
         #endregion
 
@@ -145,7 +145,7 @@ namespace Orbitroid
 
         #endregion
 
-        #region MonkaKiller
+        #region Satellites
         private struct SatelliteData
         {
             public BaseModel baseModel;
@@ -322,7 +322,7 @@ namespace Orbitroid
         private bool bDisplayInfos;
         #endregion
 
-        #region Rubbles Generation
+        #region Level Phase
         public eLevelPhase levelPhase;
         public int levelSubPhase;
 
@@ -571,7 +571,7 @@ namespace Orbitroid
         private InterfaceFeedback interfaceNotifyTimer = new InterfaceFeedback();
         #endregion
 
-        #region Miscellanous
+        #region Miscellaneous
 
         private BaseModel fire_shot_collide;
         private BaseModel fire_enemy_shot_collide;
@@ -593,7 +593,7 @@ namespace Orbitroid
 
         #endregion
 
-        #region KeyboardSates
+        #region KeyboardStates
         KeyboardState currKeyboardState = new KeyboardState();
         KeyboardState prevKeyboardState = new KeyboardState();
         GamePadState currGamePadState = new GamePadState();

@@ -5,7 +5,7 @@ namespace Orbitroid
 {
     static class SaveGame 
     {
-        static string saveGameFilname = "orbitroid.sav";
+        static string saveGameFilename = "orbitroid.sav";
         private static SaveGameData dataSave;
         private static SaveGameData dataLoad;
         public static bool dataLoaded;   // flag: I loaded data
@@ -74,7 +74,7 @@ namespace Orbitroid
 
                
 
-                string filePath = System.IO.Path.Combine(filename, saveGameFilname);
+                string filePath = System.IO.Path.Combine(filename, saveGameFilename);
 
                 System.IO.FileStream stream = null;
 
@@ -160,7 +160,7 @@ namespace Orbitroid
 
             // Check to see whether the save exists.
 
-            string filePath = System.IO.Path.Combine(filename, saveGameFilname);
+            string filePath = System.IO.Path.Combine(filename, saveGameFilename);
 
             if (!System.IO.File.Exists(filePath))
             {

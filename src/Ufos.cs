@@ -115,7 +115,7 @@ namespace Orbitroid
         double mineEvery_ms;
         double mineExplosionAfter_ms;
         float mineVelocityFactor;
-        BaseModel mineDisactivated; // To give back the pointer to the BaseModel
+        BaseModel mineDeactivated; // To give back the pointer to the BaseModel
 
         // Explosions
         double explosionDuration_msec;
@@ -174,7 +174,7 @@ namespace Orbitroid
                 ufoData[i].baseModel.Active = false;
                 ufoData[i].baseModel.Visible = false;
 
-                // Fire = Nemices is the same but with differents parameters
+                // Fire: the same FireEnemy, with different parameters
                 ufoData[i].fire = new FireEnemy(game, content_manager, graphics_device, assetNameFire, bsr, null, model_target, soundBank);
 
                 ufoData[i].energy = flockEnergy;
@@ -226,7 +226,7 @@ namespace Orbitroid
             weaponEquipmentMine = false;
 
             // at the beginning, the pointer is null, because there aren't mines disactivated
-            mineDisactivated = null;
+            mineDeactivated = null;
 
             // Collisions
             fireCollisionTest = new Collisions();
@@ -259,7 +259,7 @@ namespace Orbitroid
                 bsr = null;                
                 planetoide = null;
 
-                mineDisactivated = null;
+                mineDeactivated = null;
 
                 if (mines != null)
                 {
@@ -377,8 +377,8 @@ namespace Orbitroid
                     // if the first UFO is in the right state (where it starts to shoot)
                     if (ufoData[0].baseModel.State == 2)
                     {                        
-                        Vector3 backWardDrag = Vector3.Transform(Vector3.Down, ufoData[0].baseModel.RotationMatrix);                        
-                        Vector3 dragDir = Vector3.Normalize(backWardDrag);
+                        Vector3 backwardDrag = Vector3.Transform(Vector3.Down, ufoData[0].baseModel.RotationMatrix);                        
+                        Vector3 dragDir = Vector3.Normalize(backwardDrag);
 
                         // Drop mine
                         mines.Drop(ufoData[0].baseModel.Position + dragDir * 5, dragDir, mineEvery_ms, mineExplosionAfter_ms, mineVelocityFactor);
@@ -637,8 +637,8 @@ namespace Orbitroid
 
                                 for (int j = 0; j < planetoide.GetModel().Meshes.Count; j++)
                                 {
-                                    float? collision3 = rayTest.Intersects(planetoide.GetBoundingSphere(j));
-                                    if (!collision3.HasValue)
+                                    float? intersection = rayTest.Intersects(planetoide.GetBoundingSphere(j));
+                                    if (!intersection.HasValue)
                                     {
                                         ufoData[i].fire.FireType = fireType;
 
@@ -1144,7 +1144,7 @@ namespace Orbitroid
         {
             if (weaponEquipmentMine)
             {
-                return (mineDisactivated);
+                return (mineDeactivated);
             }
 
             // returns null

@@ -298,7 +298,7 @@ namespace Orbitroid.Tests
             BaseModel center = Model("Planetoide_core", Vector3.Zero);
             Boss boss = new Boss(game.Game, game.Game.Content, game.Game.GraphicsDevice, "Boss_01_a", "Boss_01_b", "Boss_01_wp", null,
                                  "Ufo_Shot_01", "Ufo_Shot_01", 800, center, null, soundBank);
-            boss.parameters.weaksPointEnergy = 2;
+            boss.parameters.weakPointsEnergy = 2;
             boss.SetTarget(player);
             boss.Start();
             BaseModel weakPoints = boss.GetBaseModelPart(2);

@@ -132,7 +132,7 @@ namespace Orbitroid.Tests
                 GameplayScreen gameplay = game.ScreenManager.GetScreens().OfType<GameplayScreen>().Single();
                 Chacacter player = F<Chacacter>(gameplay, "Player");
                 Boss boss = F<Boss[]>(gameplay, "boss")[3];
-                boss.parameters.weaksPointEnergy = 3;
+                boss.parameters.weakPointsEnergy = 3;
                 boss.parameters.velocity_add_x = boss.parameters.velocity_add_y = 0;
                 boss.parameters.onWpDestroyed_motionInvert = false;
                 SkipToCore(game, gameplay);

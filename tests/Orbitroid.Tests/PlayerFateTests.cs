@@ -126,7 +126,7 @@ namespace Orbitroid.Tests
                 Chacacter player = F<Chacacter>(gameplay, "Player");
                 SetLevelParameter(gameplay, "bossIndex", 0);
                 Boss boss = F<Boss[]>(gameplay, "boss")[0];
-                boss.parameters.weaksPointEnergy = 1000;
+                boss.parameters.weakPointsEnergy = 1000;
                 boss.Start();
                 BaseModel weakPoints = boss.GetBaseModelPart(2);
                 weakPoints.Draw(1, Matrix.Identity, Matrix.Identity);
