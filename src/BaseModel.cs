@@ -378,7 +378,7 @@ namespace Orbitroid
             {
                 foreach (ModelMeshPart mp in mesh.MeshParts)
                 {
-                    mp.Effect = (Effect)new BasicEffect(graphicsDevice, null);
+                    mp.Effect = new BasicEffect(graphicsDevice, null);
                 }
             }
         }
@@ -528,8 +528,6 @@ namespace Orbitroid
                 {
                     int stride = meshPart.VertexStride;
                     int vertexBufferSize = meshPart.NumVertices;
-
-                    VertexDeclaration ve = meshPart.VertexDeclaration;
 
                     // Create a byte array using the mesh data size
                     byte[] vertexData = new byte[stride * vertexBufferSize];

@@ -454,12 +454,12 @@ namespace Orbitroid {
 
             velocityFactor                  = velocity_factor;
 
-            float raw=(float)random.Next(0, 360);
-            float yaw=(float)random.Next(0, 360);
+            float roll=random.Next(0, 360);
+            float yaw=random.Next(0, 360);
             Vector3 target_pos = new Vector3(0, 4000, 0);
 
             model._quaternion = Quaternion.Identity;
-            model._quaternion *= Quaternion.CreateFromAxisAngle(new Vector3(0.0f, 0.0f, 1.0f), MathHelper.ToRadians(raw));
+            model._quaternion *= Quaternion.CreateFromAxisAngle(new Vector3(0.0f, 0.0f, 1.0f), MathHelper.ToRadians(roll));
             model._quaternion *= Quaternion.CreateFromAxisAngle(new Vector3(1.0f, 0.0f, 0.0f), MathHelper.ToRadians(yaw));
             target_pos   = Vector3.Transform(new Vector3(0, 4000, 0), Matrix.CreateFromQuaternion(model._quaternion));
             model.Position = target_pos;
@@ -468,16 +468,16 @@ namespace Orbitroid {
             BaseModel core  = listobjectObstacles.Find(o => o.GetAssetName() == "Planetoide_core");
             model.Velocity = Vector3.Normalize(model.Position - core.Position) * velocity_factor;
 
-            model._rotationX = MathHelper.ToRadians((float)random.Next(0, 360));
-            model._rotationY = MathHelper.ToRadians((float)random.Next(0, 360));
-            model._rotationZ = MathHelper.ToRadians((float)random.Next(0, 360));
+            model._rotationX = MathHelper.ToRadians(random.Next(0, 360));
+            model._rotationY = MathHelper.ToRadians(random.Next(0, 360));
+            model._rotationZ = MathHelper.ToRadians(random.Next(0, 360));
 
             model._velocity_rotation.X = rotation_velocity_factor;
             model._velocity_rotation.Y = 0;
             model._velocity_rotation.Z = rotation_velocity_factor;
 
             targetViewfinder._quaternion = Quaternion.Identity;
-            targetViewfinder._quaternion *= Quaternion.CreateFromAxisAngle(new Vector3(0.0f, 0.0f, 1.0f), MathHelper.ToRadians(raw));
+            targetViewfinder._quaternion *= Quaternion.CreateFromAxisAngle(new Vector3(0.0f, 0.0f, 1.0f), MathHelper.ToRadians(roll));
             targetViewfinder._quaternion *= Quaternion.CreateFromAxisAngle(new Vector3(1.0f, 0.0f, 0.0f), MathHelper.ToRadians(yaw));
             target_pos = Vector3.Transform(new Vector3(0, 750, 0), Matrix.CreateFromQuaternion(targetViewfinder._quaternion));
             targetViewfinder.Position = target_pos;
