@@ -503,14 +503,10 @@ namespace Orbitroid
             {
                 if (bonusRubble[i].Active == false)
                 {
-                    System.Random[] rnd_bonus = new System.Random[3];
                     int[] randomValue_bonus = new int[3];
-                    rnd_bonus[0] = new System.Random();
-                    rnd_bonus[1] = rnd_bonus[0];
-                    rnd_bonus[2] = rnd_bonus[0];
-                    randomValue_bonus[0] = rnd_bonus[0].Next(1, 30000);
-                    randomValue_bonus[1] = rnd_bonus[1].Next(1, 31000);
-                    randomValue_bonus[2] = rnd_bonus[2].Next(1, 32000);
+                    randomValue_bonus[0] = rnd.Next(1, 30000);
+                    randomValue_bonus[1] = rnd.Next(1, 31000);
+                    randomValue_bonus[2] = rnd.Next(1, 32000);
                     int num_bomb_recharge = 0;
                     int num_life = 0;
                     int num_time = 0;
